@@ -152,6 +152,7 @@ namespace UyghurEditPP
         private bool gTallandi;
 
         public event EventHandler CheckedChanged;
+        public event EventHandler Ozgerdi { add { CheckedChanged += value; } remove { CheckedChanged -= value; } }
 
         public AlmashturghuchKnopka()
         {
@@ -253,6 +254,7 @@ namespace UyghurEditPP
         private bool gOng;
 
         public Func<string, string> Translator = s => s;
+        public Func<string, string> T { get { return Translator; } set { Translator = value; } }
 
         public RengTallighuch()
         {
@@ -267,6 +269,7 @@ namespace UyghurEditPP
 
         /// <summary>Lays the items out from right to left.</summary>
         public bool RightToLeftLayout { get { return gOng; } set { gOng = value; Invalidate(); } }
+        public bool Ong { get { return RightToLeftLayout; } set { RightToLeftLayout = value; } }
         /// <summary>
         /// Null is stored as an empty string so comparisons with Achquch never see null.
         /// </summary>

@@ -93,7 +93,7 @@ namespace UyghurEditPP
                 using (var rt = new WicRenderTarget(gD2, wic, props))
                 {
                     rt.AntialiasMode = AntialiasMode.PerPrimitive;
-                    rt.TextAntialiasMode = TextAntialiasMode.Grayscale;
+                    rt.TextAntialiasMode = SharpDX.Direct2D1.TextAntialiasMode.Grayscale;
                     rt.BeginDraw();
                     // Clears to transparent so regions not drawn, such as frame-only images, keep
                     // their alpha.
