@@ -37,34 +37,17 @@ namespace UyghurEditPP
         partial void KitabQur();
         partial void ImlaUlash(TehrirBet bet);
         partial void IzdeshUlash(TehrirBet bet);
-        partial void HemmeYerdeUlash(TehrirBet bet);
-        partial void YengilashUlash(TehrirBet bet);
-        partial void KozniklarUlash(TehrirBet bet);
         partial void KitabUlash(TehrirBet bet);
         partial void ImlaBetAlmashti();
         partial void IzdeshBetAlmashti();
-        partial void HemmeYerdeBetAlmashti();
-        partial void YengilashBetAlmashti();
-        partial void KozniklarBetAlmashti();
         partial void KitabBetAlmashti();
         partial void ImlaTilYengila();
         partial void IzdeshTilYengila();
-        partial void HemmeYerdeTilYengila();
-        partial void YengilashTilYengila();
-        partial void KozniklarTilYengila();
         partial void KitabTilYengila();
         partial void ImlaRengYengila();
         partial void IzdeshRengYengila();
-        partial void HemmeYerdeRengYengila();
-        partial void YengilashRengYengila();
-        partial void KozniklarRengYengila();
         partial void KitabRengYengila();
-        partial void ImlaYepildi();
-        partial void IzdeshYepildi();
         partial void HemmeYerdeYepildi();
-        partial void YengilashYepildi();
-        partial void KozniklarYepildi();
-        partial void KitabYepildi();
         partial void IzdeshKunupka(Keys k, ref bool bashqurildi);
         partial void HemmeYerdeWndProc(ref Message m);
         partial void LughetniAch();
@@ -158,9 +141,9 @@ namespace UyghurEditPP
 
             gZapasWaqti = new Timer { Interval = 30000 };
             gZapasWaqti.Tick += delegate { if (gTengshek.AptoSaqla) ZapasSaqla(); };
-            gZapasWaqti.Start();
 
             IlkBetler(path);
+            gZapasWaqti.Start();
         }
 
         /// <summary>
@@ -202,9 +185,6 @@ namespace UyghurEditPP
             };
             ImlaUlash(bet);
             IzdeshUlash(bet);
-            HemmeYerdeUlash(bet);
-            YengilashUlash(bet);
-            KozniklarUlash(bet);
             KitabUlash(bet);
             gBetler.TabPages.Add(bet);
             if (gBetler.SelectedTab == bet) BetAlmashti();
@@ -218,9 +198,6 @@ namespace UyghurEditPP
             HazirqiBet?.Fokusla();
             ImlaBetAlmashti();
             IzdeshBetAlmashti();
-            HemmeYerdeBetAlmashti();
-            YengilashBetAlmashti();
-            KozniklarBetAlmashti();
             KitabBetAlmashti();
         }
 
@@ -242,6 +219,7 @@ namespace UyghurEditPP
                     BookProjectData k = BookProject.Load(yol);
                     tekist = k.Text;
                     kitab = k.Settings;
+                    kitab.Enabled = true;
                 }
                 else tekist = File.ReadAllText(yol, Encoding.UTF8);
             }
@@ -380,9 +358,6 @@ namespace UyghurEditPP
             }
             ImlaTilYengila();
             IzdeshTilYengila();
-            HemmeYerdeTilYengila();
-            YengilashTilYengila();
-            KozniklarTilYengila();
             KitabTilYengila();
         }
 
@@ -397,9 +372,6 @@ namespace UyghurEditPP
             foreach (TehrirBet bet in Betler) bet.Korunush(gTengshek.FontIsmi, gTengshek.FontChongluqi, gLang.Ong);
             ImlaRengYengila();
             IzdeshRengYengila();
-            HemmeYerdeRengYengila();
-            YengilashRengYengila();
-            KozniklarRengYengila();
             KitabRengYengila();
             Invalidate(true);
         }
@@ -524,12 +496,7 @@ namespace UyghurEditPP
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            ImlaYepildi();
-            IzdeshYepildi();
             HemmeYerdeYepildi();
-            YengilashYepildi();
-            KozniklarYepildi();
-            KitabYepildi();
             base.OnFormClosed(e);
         }
     }
