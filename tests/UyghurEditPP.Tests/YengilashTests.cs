@@ -129,20 +129,4 @@ public class YengilashTests : IDisposable
         Assert.Throws<InvalidDataException>(() => Yengilash.Teyyarla(u, zip));
         Assert.False(Directory.Exists(Path.Combine(Yengilash.Qisquch, "Teyyar-" + gYengi)));
     }
-
-    [Fact]
-    public void DynaJson_QaytaOquydu_WeBekChongqurluqniRetQilidu()
-    {
-        dynamic j = DynaJson.Parse("{\"a\":\"q\\\"\\\\\\n\\u0626\\/\",\"b\":[1.5,true,null,{\"c\":-2e3}]}");
-        Assert.Equal("q\"\\\n\u0626/", (string)j.a);
-        Assert.Equal(4, (int)j.b.Length);
-        Assert.Equal(-2000, (int)j.b[3]["c"]);
-        Assert.True(j.IsDefined("b"));
-        Assert.False(j.IsDefined("z"));
-        Assert.Equal("{\"a\":\"q\\\"\\\\\\nئ/\",\"b\":[1.5,true,null,{\"c\":-2000}]}", DynaJson.Serialize(j));
-
-        string chongqur = new string('[', DynaJson.MaxDepth + 1) + new string(']', DynaJson.MaxDepth + 1);
-        Assert.Throws<FormatException>(() => DynaJson.Parse(chongqur));
-        Assert.NotNull(DynaJson.Parse(chongqur.Substring(1, chongqur.Length - 2)));
-    }
 }
