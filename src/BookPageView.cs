@@ -54,7 +54,8 @@ namespace UyghurEditPP
         readonly TehrirBet gBet;
         readonly BookRibbon gRibbon = new BookRibbon { Dock = DockStyle.Top };
         readonly System.Windows.Forms.Splitter gAyrighuch = new System.Windows.Forms.Splitter { Dock = DockStyle.Right };
-        readonly BookPageView gBetler = new BookPageView { Margin = new Thickness(BookSettings.PageGap) };
+        // Left to right even when the host maps an RTL window to FlowDirection, which would mirror the drawn pages.
+        readonly BookPageView gBetler = new BookPageView { Margin = new Thickness(BookSettings.PageGap), FlowDirection = FlowDirection.LeftToRight };
         readonly ScrollViewer gSurgu;
         readonly System.Windows.Forms.Timer gWaqit = new System.Windows.Forms.Timer { Interval = 300 };
 

@@ -122,7 +122,7 @@ namespace UyghurEditPP
 
                 // The close test runs before base.WndProc. If base handled the click first, the
                 // tab would already be selected and could be removed after focus changed.
-                if (m.Msg == WM_MOUSEDOWN && !DesignMode && HotTabIndex >= 0)
+                if (m.Msg == WM_MOUSEDOWN && !DesignMode && HotTabIndex >= 0 && HotTabIndex < TabCount)
                 {
                     // The cursor is read again here because WM_MOUSEDOWN's lParam is not decoded.
                     // HotTabIndex comes from the last mouse move.

@@ -143,6 +143,8 @@ namespace UyghurEditPP
             gZapasWaqti.Tick += delegate { if (gTengshek.AptoSaqla) ZapasSaqla(); };
 
             IlkBetler(path);
+            // Tutqu téxi yoq, shunga SelectedTab qoyulsa SelectedIndexChanged chiqmaydu.
+            BetAlmashti();
             gZapasWaqti.Start();
         }
 

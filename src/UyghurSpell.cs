@@ -85,12 +85,12 @@ namespace UyghurEditPP
             return n;
         }
 
-        /// <summary>Söz lughette barmu.</summary>
+        /// <summary>Söz lughette barmu; peqet sözghuchtin ibaret (bezesh) qur xata emes.</summary>
         public bool Barmu(string soz)
         {
             string s = Normal(soz);
             UNode n = s.Length > 0 ? Tap(s) : null;
-            return n != null && n.mFreq > 0;
+            return s.Length == 0 || (n != null && n.mFreq > 0);
         }
 
         /// <summary>Sözni derexke qoshidu; bar bolsa tekrari freq tin kichik bolmaydu.</summary>

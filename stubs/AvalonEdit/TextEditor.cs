@@ -145,6 +145,8 @@ namespace UyghurEditPP
             HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
             BorderThickness = new Thickness(0);
             Background = Brushes.Transparent;
+            // The search selects matches while its own box keeps the focus.
+            IsInactiveSelectionHighlightEnabled = true;
             // The inner ScrollViewer's event bubbles up here; handled ones are wanted too.
             AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(TextView.Siyrildi), true);
         }

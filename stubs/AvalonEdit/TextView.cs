@@ -6,7 +6,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Media;
+using System.Windows.Threading;
 using UyghurEditPP.Document;
 
 namespace UyghurEditPP.Rendering
@@ -53,7 +55,16 @@ namespace UyghurEditPP.Rendering
 
         public Vector ScrollOffset { get { return new Vector(gQutu.HorizontalOffset, gQutu.VerticalOffset); } }
 
-        public void Redraw() { InvalidateVisual(); }
+        /// <summary>Qutining orunlashturushidin kéyin sizidu: özgirishtin kéyinki orunlashturushta quti téxi yéngilanmighan bolidu</summary>
+        public void Redraw() { Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(InvalidateVisual)); }
+
+        /// <summary>Yönilish yaki xet özgergende tékistning orunliri özgiridu</summary>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == FlowDirectionProperty || e.Property == TextElement.FontFamilyProperty || e.Property == TextElement.FontSizeProperty)
+                Redraw();
+        }
 
         /// <summary>Qutining orunlashturushi tamam, orunlar hazirqi tékistke mas</summary>
         public bool VisualLinesValid { get { return gQutu.IsArrangeValid; } }
@@ -84,7 +95,8 @@ namespace UyghurEditPP.Rendering
 
         internal void Siyrildi(object sender, ScrollChangedEventArgs e)
         {
-            Redraw();
+            // Raised after the box's layout, so its positions are already right.
+            InvalidateVisual();
             if ((e.VerticalChange != 0 || e.HorizontalChange != 0) && ScrollOffsetChanged != null)
                 ScrollOffsetChanged(this, EventArgs.Empty);
         }

@@ -89,9 +89,10 @@ public class ImlaTests
     public void StatistikaTekrarlanghanXataniBirQetimSanaydu()
     {
         var boya = new ImlaBoya(KichikLughet(), "uey");
-        var st = boya.Sana("كىتاب كىتاپ، كىتاپ قەلەمم abc ك");
+        // A line of tatweels only (decoration) is no wrong word.
+        var st = boya.Sana("كىتاب كىتاپ، كىتاپ قەلەمم abc ك ــــ");
         Assert.True(st.Aktip);
-        Assert.Equal(5, st.Soz);
+        Assert.Equal(6, st.Soz);
         Assert.Equal(3, st.Xata);
         Assert.Equal(new[] { "كىتاپ", "قەلەمم" }, st.Xatalar.Select(x => x.Soz));
         Assert.Equal(new[] { 2, 1 }, st.Xatalar.Select(x => x.Sani));
