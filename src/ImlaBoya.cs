@@ -12,8 +12,8 @@ namespace UyghurEditPP
     /// </summary>
     public class ImlaBoya
     {
-        private static readonly Regex gEreb = new Regex("[\u0621-\u063A\u0640-\u064A\u0674-\u06D5]+");
-        private static readonly Regex gLatin = new Regex("[a-zéöü]+(?:['\u2019][a-zéöü]+)*", RegexOptions.IgnoreCase);
+        internal static readonly Regex gEreb = new Regex("[\u0621-\u063A\u0640-\u064A\u0674-\u06D5]+");
+        internal static readonly Regex gLatin = new Regex("[a-zéöü]+(?:['\u2019][a-zéöü]+)*", RegexOptions.IgnoreCase);
 
         public readonly UyghurSpell SpellCheker;
         private string gYeziq = "";

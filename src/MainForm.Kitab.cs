@@ -28,7 +28,7 @@ namespace UyghurEditPP
             gKitabMenyu.Checked = bet != null && bet.Kitab != null && bet.Kitab.Enabled;
         }
 
-        /// <summary>Ribbon yéngi tilda qayta baghlinidu.</summary>
+        /// <summary>Ribbon yéngi tilda (yaki yéngi renglerde) qayta baghlinidu.</summary>
         partial void KitabTilYengila()
         {
             foreach (TehrirBet bet in Betler)
@@ -37,8 +37,7 @@ namespace UyghurEditPP
 
         partial void KitabRengYengila()
         {
-            foreach (TehrirBet bet in Betler)
-                if (bet.Kitab != null && bet.Kitab.Enabled) KitabKorset(bet);
+            KitabTilYengila();
         }
 
         /// <summary>Tékist özgergende betler azraq kéyin qayta tizilidu.</summary>
