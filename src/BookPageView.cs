@@ -102,8 +102,7 @@ namespace UyghurEditPP
             }
             view.gRibbon.Bind(bet.Editor, bet.Kitab, t, rtl);
             view.gRibbon.RefreshTheme();
-            var reng = Tema.Qara2;
-            view.gSurgu.Background = new SolidColorBrush(Color.FromRgb(reng.R, reng.G, reng.B));
+            view.gSurgu.Background = Tema.WBrush(Tema.Qara2);
             view.Tiz(true);
         }
 

@@ -12,7 +12,7 @@ namespace UyghurEditPP
     /// </summary>
     public class ImlaBoya
     {
-        internal static readonly Regex gEreb = new Regex("[\u0621-\u063A\u0640-\u064A\u0674-\u06D5]+");
+        internal static readonly Regex gEreb = new Regex("[\u0621-\u063A\u0640-\u064A\u0674-\u06D3\u06D5]+");
         internal static readonly Regex gLatin = new Regex("[a-zéöü]+(?:['\u2019][a-zéöü]+)*", RegexOptions.IgnoreCase);
 
         public readonly UyghurSpell SpellCheker;

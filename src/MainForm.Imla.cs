@@ -63,14 +63,8 @@ namespace UyghurEditPP
 
         partial void ImlaBetAlmashti()
         {
-            // The panel joins the tab control's parent once a tab exists, docked right behind the
-            // tab control in z-order, so it sits beside the editors below the menu and toolbar.
-            if (gImlaPanel.Parent == null && HazirqiBet != null)
-            {
-                Control tablar = HazirqiBet.Parent, ata = tablar.Parent;
-                ata.Controls.Add(gImlaPanel);
-                ata.Controls.SetChildIndex(gImlaPanel, ata.Controls.GetChildIndex(tablar) + 1);
-            }
+            // The panel is placed beside the editors once a tab exists.
+            if (gImlaPanel.Parent == null && HazirqiBet != null) BetlerYenigaQoy(gImlaPanel);
             gImlaTewsiye?.Yosh();
             ImlaPanelniYengila();
         }
@@ -175,6 +169,8 @@ namespace UyghurEditPP
             bet.Fokusla();
             ed.Select(tapildi.Index, tapildi.Length);
             ed.ScrollTo(tapildi.Index);
+            // The scroll takes effect at the next layout pass; the popup is placed against the new view.
+            ed.UpdateLayout();
             gImlaTewsiye.SozniKorset(ed, tapildi.Index);
         }
     }

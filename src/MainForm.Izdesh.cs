@@ -64,14 +64,8 @@ namespace UyghurEditPP
         {
             var bet = HazirqiBet;
             if (bet == null) return;
-            if (gIzdeshBaldiqi.Parent == null)
-            {
-                // The bar is docked Top in the tab control's parent, right behind the tab control
-                // in z-order, so it is laid out just above the tabs and is never disposed with a tab.
-                Control tablar = bet.Parent, ata = tablar.Parent;
-                ata.Controls.Add(gIzdeshBaldiqi);
-                ata.Controls.SetChildIndex(gIzdeshBaldiqi, ata.Controls.GetChildIndex(tablar) + 1);
-            }
+            // Docked Top beside the tabs, the bar lies just above them and is never disposed with a tab.
+            if (gIzdeshBaldiqi.Parent == null) BetlerYenigaQoy(gIzdeshBaldiqi);
             if (almashtur || !gIzdeshBaldiqi.Visible) gIzdeshBaldiqi.AlmashturushKorunsun = almashtur;
             gIzdeshBaldiqi.Visible = true;
             string tallanghan = TallanghanXet(bet);
@@ -120,6 +114,7 @@ namespace UyghurEditPP
         {
             if (HazirqiBet == null || gIzdeshQelipi == null) return;
             TallanghiniAlmashtur(HazirqiBet, gIzdeshQelipi, gIzdeshBaldiqi.AlmashturushXet, gIzdeshBaldiqi.UseRegex);
+            IzdeshOzgerdi();
         }
 
         private void IzdeshHemminiAlmashtur()

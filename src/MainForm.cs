@@ -194,6 +194,16 @@ namespace UyghurEditPP
             return bet;
         }
 
+        /// <summary>
+        /// Kontrolni betlerning ata kontroligha, z tertipte betlerning del keynige qoyidu; shunga u
+        /// Dock boyiche menyu we qoral baldiqining astida, betlerning yénida orunlishidu.
+        /// </summary>
+        private void BetlerYenigaQoy(Control c)
+        {
+            Controls.Add(c);
+            Controls.SetChildIndex(c, Controls.GetChildIndex(gBetler) + 1);
+        }
+
         private void BetAlmashti()
         {
             MawzuniYengila();

@@ -62,24 +62,9 @@ namespace UyghurEditPP
             set { TextArea.Select(value, 0); }
         }
 
-        public int SelectionStart
-        {
-            get { return TextArea.SelectionStart; }
-            set { TextArea.SelectionStart = value; }
-        }
-
-        public int SelectionLength
-        {
-            get { return TextArea.SelectionLength; }
-            set { TextArea.SelectionLength = value; }
-        }
-
-        /// <summary>Tallan'ghan tékist; qoyulsa tallashning ornigha yézilidu</summary>
-        public string SelectedText
-        {
-            get { return TextArea.SelectedText; }
-            set { TextArea.SelectedText = value; }
-        }
+        public int SelectionStart { get { return TextArea.SelectionStart; } }
+        public int SelectionLength { get { return TextArea.SelectionLength; } }
+        public string SelectedText { get { return TextArea.SelectedText; } }
 
         public void Select(int start, int length) { TextArea.Select(start, length); }
         public void SelectAll() { TextArea.SelectAll(); }

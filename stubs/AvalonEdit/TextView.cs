@@ -15,7 +15,7 @@ namespace UyghurEditPP.Rendering
 {
     public enum KnownLayer { Background }
 
-    public enum VisualYPosition { LineTop, LineBottom }
+    public enum VisualYPosition { LineBottom }
 
     /// <summary>Tékistning astigha sizidighan qatlam</summary>
     public interface IBackgroundRenderer
@@ -86,11 +86,11 @@ namespace UyghurEditPP.Rendering
             }
         }
 
-        /// <summary>Hojjet boyiche orun (siyrilish qoshulghan); ekrandiki orni = bu - ScrollOffset</summary>
+        /// <summary>Qurning asti, hojjet boyiche (siyrilish qoshulghan); ekrandiki orni = bu - ScrollOffset</summary>
         public Point GetVisualPosition(TextViewPosition position, VisualYPosition yPosition)
         {
             Rect r = gQutu.GetRectFromCharacterIndex(Document.GetOffset(position.Location));
-            return new Point(r.X, yPosition == VisualYPosition.LineBottom ? r.Bottom : r.Top) + ScrollOffset;
+            return new Point(r.X, r.Bottom) + ScrollOffset;
         }
 
         internal void Siyrildi(object sender, ScrollChangedEventArgs e)

@@ -89,8 +89,8 @@ public class ImlaTests
     public void StatistikaTekrarlanghanXataniBirQetimSanaydu()
     {
         var boya = new ImlaBoya(KichikLughet(), "uey");
-        // A line of tatweels only (decoration) is no wrong word.
-        var st = boya.Sana("كىتاب كىتاپ، كىتاپ قەلەمم abc ك ــــ");
+        // A line of tatweels only (decoration) is no wrong word; an Arabic full stop ends a word.
+        var st = boya.Sana("كىتاب۔ كىتاپ، كىتاپ قەلەمم abc ك ــــ");
         Assert.True(st.Aktip);
         Assert.Equal(6, st.Soz);
         Assert.Equal(3, st.Xata);
