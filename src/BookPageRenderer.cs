@@ -18,13 +18,13 @@ namespace UyghurEditPP
     public static class BookPageRenderer
     {
         /// <summary>
-        /// The number styles as BookRibbon offers them; "123" marks where the number goes.
+        /// The number styles BookRibbon offers; "123" marks where the number goes.
         /// </summary>
-        static readonly string[] gUslublar = { "123", "– 123 –", "— 123 —", "═ 123 ═", "··· 123 ···", "— ◆ 123 ◆ —" };
+        public static readonly string[] NumberStyles = { "123", "– 123 –", "— 123 —", "═ 123 ═", "··· 123 ···", "— ◆ 123 ◆ —" };
 
-        public static string NumberPrefix(BookSettings s) => gUslublar[s.NumberStyle].Substring(0, gUslublar[s.NumberStyle].IndexOf("123", StringComparison.Ordinal));
+        public static string NumberPrefix(BookSettings s) => NumberStyles[s.NumberStyle].Substring(0, NumberStyles[s.NumberStyle].IndexOf("123", StringComparison.Ordinal));
 
-        public static string NumberSuffix(BookSettings s) => gUslublar[s.NumberStyle].Substring(gUslublar[s.NumberStyle].IndexOf("123", StringComparison.Ordinal) + 3);
+        public static string NumberSuffix(BookSettings s) => NumberStyles[s.NumberStyle].Substring(NumberStyles[s.NumberStyle].IndexOf("123", StringComparison.Ordinal) + 3);
 
         /// <summary>
         /// page counts from 0; the number shown counts from NumberStart. Empty without page numbers

@@ -76,7 +76,7 @@ namespace UyghurEditPP
 
         /// <summary>
         /// Shows the book view of the tab while bet.Kitab.Enabled (binding the ribbon in the interface
-        /// language, recolouring, laying out), and removes it otherwise.
+        /// language, recolouring; a new view is laid out), and removes it otherwise.
         /// </summary>
         public static void Korset(TehrirBet bet, Func<string, string> t, bool rtl, Action<TehrirBet, string> chiqar, Action<TehrirBet, BookSettings> saqla)
         {
@@ -99,11 +99,11 @@ namespace UyghurEditPP
                 view.gAyrighuch.BringToFront();
                 foreach (Control c in bet.Controls)
                     if (c.Dock == DockStyle.Fill) { c.BringToFront(); break; }
+                view.Tiz(true);
             }
             view.gRibbon.Bind(bet.Editor, bet.Kitab, t, rtl);
             view.gRibbon.RefreshTheme();
             view.gSurgu.Background = Tema.WBrush(Tema.Qara2);
-            view.Tiz(true);
         }
 
         /// <summary>Lays the tab's pages out again: at once, or after a pause in typing.</summary>

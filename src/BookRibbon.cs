@@ -19,7 +19,7 @@ export=Button(150);export.Text="PDF / Word / TXT  ▾";appearance.Controls.Add(e
 Number(pagination,"left","← mm","Sol girwek (mm)",5M,210M,1,53);Number(pagination,"right","→ mm","Ong girwek (mm)",5M,210M,1,53);Number(pagination,"top","↑ mm","Ust girwek (mm)",5M,297M,1,53);Number(pagination,"bottom","↓ mm","Ast girwek (mm)",5M,297M,1,53);
 pageNumbers=Check("numbering","Bet nomuri");pagination.Controls.Add(pageNumbers);
 alignment=Combo(95);hints[alignment]="Nomur orni";pagination.Controls.Add(alignment);alignment.SelectedIndexChanged+=(s,e)=>Apply("alignment");
-numberStyle=Combo(135);hints[numberStyle]="Nomur beziki";pagination.Controls.Add(numberStyle);foreach(var v in new[]{"123","– 123 –","— 123 —","═ 123 ═","··· 123 ···","— ◆ 123 ◆ —"})numberStyle.Items.Add(v);numberStyle.SelectedIndexChanged+=(s,e)=>Apply("numberStyle");
+numberStyle=Combo(135);hints[numberStyle]="Nomur beziki";pagination.Controls.Add(numberStyle);foreach(var v in BookPageRenderer.NumberStyles)numberStyle.Items.Add(v);numberStyle.SelectedIndexChanged+=(s,e)=>Apply("numberStyle");
 Number(pagination,"start","#","Bashlinish nomuri",1M,999999M,0,70);hideFirst=Check("hideFirst","Birinchi bet nomurini yoshurush");pagination.Controls.Add(hideFirst);
 RefreshTheme();}
 
