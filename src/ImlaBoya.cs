@@ -25,17 +25,13 @@ namespace UyghurEditPP
         }
 
         /// <summary>Tekshürülidighan sözler; imla taqaq bolsa null.</summary>
-        public Regex WordFinder { get; private set; }
+        public Regex WordFinder { get { return gYeziq == "uey" ? gEreb : gYeziq == "uly" ? gLatin : null; } }
 
         /// <summary>"uey" ereb yéziqi, "uly" Latin yéziqi, "" (yaki bashqa) taqaq.</summary>
         public string Yeziq
         {
             get { return gYeziq; }
-            set
-            {
-                gYeziq = value == "uey" || value == "uly" ? value : "";
-                WordFinder = gYeziq == "uey" ? gEreb : gYeziq == "uly" ? gLatin : null;
-            }
+            set { gYeziq = value == "uey" || value == "uly" ? value : ""; }
         }
 
         /// <summary>Imla échiq bolsa we söz lughette bolmisa true (Latin söz ToUEY arqiliq izdilidu).</summary>

@@ -142,8 +142,7 @@ namespace UyghurEditPP
         {
             gImlaWaqti.Stop();
             if (!gImlaPanel.Visible) return;
-            TehrirBet bet = HazirqiBet;
-            gImlaPanel.Korset(bet != null ? gImlaBoya.Sana(bet.Editor.Text) : new ImlaStatistika { Aktip = gImlaBoya.WordFinder != null });
+            gImlaPanel.Korset(gImlaBoya.Sana(HazirqiBet?.Editor.Text));
         }
 
         /// <summary>

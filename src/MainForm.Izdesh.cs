@@ -142,7 +142,7 @@ namespace UyghurEditPP
         private static void UchrashmigaBar(TehrirBet bet, Regex qelip, bool arqigha)
         {
             var ed = bet.Editor;
-            int bash = ed.SelectionLength > 0 ? ed.SelectionStart : ed.CaretOffset;
+            int bash = ed.SelectionStart;
             var m = KeyingiUchrashma(qelip, ed.Text, bash, bash + ed.SelectionLength, arqigha);
             if (m == null) return;
             ed.Select(m.Index, m.Length);

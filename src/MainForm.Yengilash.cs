@@ -8,12 +8,12 @@ namespace UyghurEditPP
     {
         /// <summary>
         /// Adds the "check for updates" item to the help menu; the silent check runs once the
-        /// window is shown, when an update address is set.
+        /// window is shown (without an update address it does nothing).
         /// </summary>
         partial void YengilashQur()
         {
             menyuYardem.DropDownItems.Add(MenyuTur("Yéngi nusxini tekshürüsh", () => YengilashniTekshur(true)));
-            if (!string.IsNullOrEmpty(gTengshek.YengilashAdresi)) Shown += (s, e) => YengilashniTekshur(false);
+            Shown += (s, e) => YengilashniTekshur(false);
         }
 
         /// <summary>

@@ -178,11 +178,10 @@ namespace UyghurEditPP
         internal TehrirBet YengiBet(string tekist, string yol, BookSettings kitab)
         {
             TehrirBet bet = new TehrirBet(tekist, yol, kitab);
-            bet.Korunush(gTengshek.FontIsmi, gTengshek.FontChongluqi, gLang.Ong);
+            Korunush(bet);
             bet.Editor.TextChanged += delegate
             {
                 bet.MawzuniYengila();
-                if (bet == HazirqiBet) MawzuniYengila();
                 KitabTextOzgerdi(bet);
             };
             ImlaUlash(bet);
@@ -203,6 +202,9 @@ namespace UyghurEditPP
             Controls.Add(c);
             Controls.SetChildIndex(c, Controls.GetChildIndex(gBetler) + 1);
         }
+
+        /// <summary>Tengshektiki xet we hazirqi tilning yönilishini betning tehrirligüchige qoyidu.</summary>
+        private void Korunush(TehrirBet bet) => bet.Korunush(gTengshek.FontIsmi, gTengshek.FontChongluqi, gLang.Ong);
 
         private void BetAlmashti()
         {
@@ -360,7 +362,7 @@ namespace UyghurEditPP
             foreach (TehrirBet bet in Betler)
             {
                 bet.MawzuniYengila();
-                bet.Korunush(gTengshek.FontIsmi, gTengshek.FontChongluqi, gLang.Ong);
+                Korunush(bet);
             }
             MawzuniYengila();
             foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
@@ -381,7 +383,7 @@ namespace UyghurEditPP
             foreach (PremiumDialog d in Application.OpenForms.OfType<PremiumDialog>().ToList()) d.RenglerniAlmashtur(kona);
             BackColor = Tema.Qara0;
             Tema.ApplyDarkWindowChrome(Handle);
-            foreach (TehrirBet bet in Betler) bet.Korunush(gTengshek.FontIsmi, gTengshek.FontChongluqi, gLang.Ong);
+            foreach (TehrirBet bet in Betler) Korunush(bet);
             ImlaRengYengila();
             IzdeshRengYengila();
             KitabRengYengila();
@@ -418,7 +420,7 @@ namespace UyghurEditPP
                 s.AptoSaqla = f.AptoSaqla;
                 s.Sessiye = f.SessiyeniAch;
             }
-            foreach (TehrirBet bet in Betler) bet.Korunush(s.FontIsmi, s.FontChongluqi, gLang.Ong);
+            foreach (TehrirBet bet in Betler) Korunush(bet);
             ImlaTengshekYengila();
             TengshekniSaqla();
         }
@@ -487,16 +489,16 @@ namespace UyghurEditPP
             foreach (TehrirBet bet in Betler.ToList())
                 if (!(sessiye && bet.HojjetYoli == null) && !SorapSaqla(bet)) { e.Cancel = true; return; }
             List<string> betler = new List<string>();
-            foreach (TehrirBet bet in Betler)
-            {
-                if (!sessiye) continue;
-                if (bet.HojjetYoli != null) betler.Add(bet.HojjetYoli);
-                else if (bet.Editor.Text.Length > 0)
+            if (sessiye)
+                foreach (TehrirBet bet in Betler)
                 {
-                    Zapasla(bet);
-                    betler.Add(bet.ZapasYoli);
+                    if (bet.HojjetYoli != null) betler.Add(bet.HojjetYoli);
+                    else if (bet.Editor.Text.Length > 0)
+                    {
+                        Zapasla(bet);
+                        betler.Add(bet.ZapasYoli);
+                    }
                 }
-            }
             foreach (string yol in Directory.GetFiles(ZapasQisquchi))
                 if (!betler.Contains(yol))
                     try { File.Delete(yol); }

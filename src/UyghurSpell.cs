@@ -73,15 +73,19 @@ namespace UyghurEditPP
             return Latinmu(soz) ? UyghurTransliterator.ToUEY(soz) : soz;
         }
 
+        /// <summary>n ning c herpi bilen bashlan'ghan balisi; yoq bolsa null.</summary>
+        private static UNode Bala(UNode n, char c)
+        {
+            UNode k = n.mNext;
+            while (k != null && k.mHerp != c) k = k.mAlter;
+            return k;
+        }
+
         private UNode Tap(string soz)
         {
             UNode n = gYiltiz;
             foreach (char c in soz)
-            {
-                n = n.mNext;
-                while (n != null && n.mHerp != c) n = n.mAlter;
-                if (n == null) return null;
-            }
+                if ((n = Bala(n, c)) == null) return null;
             return n;
         }
 
@@ -101,8 +105,7 @@ namespace UyghurEditPP
             UNode n = gYiltiz;
             foreach (char c in soz)
             {
-                UNode k = n.mNext;
-                while (k != null && k.mHerp != c) k = k.mAlter;
+                UNode k = Bala(n, c);
                 if (k == null)
                 {
                     k = new UNode { mHerp = c, mAlter = n.mNext };
