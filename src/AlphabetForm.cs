@@ -480,6 +480,7 @@ namespace UyghurEditPP
                         g.FillRectangle(urghu, gOng ? kart.Right - chekit : kart.X, kart.Y, chekit, kart.Height);
                     // mawzu sizighi we tékist qurliri
                     g.Clip = eslisi;
+                    eslisi.Dispose();
                     // Text starts after the strip in left-to-right layout. In mirrored layout the
                     // strip is on the right, so text starts near the left edge.
                     int matnX = (gOng ? kart.X + Tema.Scale(8) : kart.X + chekit + Tema.Scale(8));

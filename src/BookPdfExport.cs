@@ -162,8 +162,13 @@ namespace UyghurEditPP
             if (text != null) { output.Append("0 g\n"); Path(output, text.GlyphRun.BuildGeometry()); return; }
             var shape = drawing as GeometryDrawing;
             // Geometry without a brush is skipped, since only fills are drawn here and strokes
-            // never are.
-            if (shape != null && shape.Brush != null) Path(output, shape.Geometry);
+            // never are; a solid brush sets the fill colour first.
+            if (shape != null && shape.Brush != null)
+            {
+                var fill = shape.Brush as SolidColorBrush;
+                if (fill != null) output.Append(N(fill.Color.R / 255.0) + " " + N(fill.Color.G / 255.0) + " " + N(fill.Color.B / 255.0) + " rg\n");
+                Path(output, shape.Geometry);
+            }
         }
 
         public static void Write(string path, BookLayoutSnapshot snapshot)

@@ -230,10 +230,8 @@ namespace UyghurEditPP
             {
                 Rectangle bounds = new Rectangle(Point.Empty, e.Item.Size);
                 Color checkedColor = Color.FromArgb(0, 147, 230);
-                // The brush is not disposed here and is created again on each paint of a checked
-                // button.
-                SolidBrush brush = new SolidBrush(checkedColor);
-                e.Graphics.FillRectangle(brush, bounds);
+                using (SolidBrush brush = new SolidBrush(checkedColor))
+                    e.Graphics.FillRectangle(brush, bounds);
             }
             else
                 base.OnRenderButtonBackground(e);

@@ -107,7 +107,8 @@ namespace UyghurEditPP
 
         /// <summary>
         /// Only the first available format is kept, with text taking priority over an image; other
-        /// formats such as files or rich text are not saved, so restoring loses them.
+        /// formats such as files or rich text are not saved, so restoring loses them. A clipboard
+        /// that cannot be read gives null, and nothing is restored then.
         /// </summary>
         public static Saqlanma SaveClipboard()
         {
@@ -117,7 +118,7 @@ namespace UyghurEditPP
                 if (Clipboard.ContainsText()) s.Tekist = Clipboard.GetText();
                 else if (Clipboard.ContainsImage()) s.Resim = Clipboard.GetImage();
             }
-            catch (Exception) { }
+            catch (Exception) { return null; }
             return s;
         }
 
@@ -127,6 +128,7 @@ namespace UyghurEditPP
         /// </summary>
         public static void EsligeQayitur(Saqlanma s)
         {
+            if (s == null) return;
             try
             {
                 if (s.Tekist != null) Clipboard.SetText(s.Tekist);

@@ -195,7 +195,7 @@ namespace UyghurEditPP
             ed.TextArea.Caret.PositionChanged += delegate(object s, EventArgs e) { NurYotkeldi(ed); };
             ed.TextArea.TextView.ScrollOffsetChanged += delegate(object s, EventArgs e)
             {
-                if (ed == gEditor && gPopup.IsOpen) Orunlashtur();
+                if (ed == gEditor && (gPopup.IsOpen || gLenger != null)) Orunlashtur();
             };
             ed.SizeChanged += delegate(object s, SizeChangedEventArgs e)
             {

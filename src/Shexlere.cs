@@ -147,7 +147,7 @@ namespace UyghurEditPP
 
         private void TizimniYengila()
         {
-            string izd = gIzdesh.Text.Trim().ToLower();
+            string izd = Normallashtur(gIzdesh.Text);
             gTizim.BeginUpdate();
             gTizim.Items.Clear();
             foreach (string soz in gSozler)
