@@ -26,7 +26,7 @@ namespace UyghurEditPP
     public class KartUslubi
     {
         public string Isim;
-        public int Kind, Chegra, Ayrighuch, BezekRengi;
+        public int Teg, Chegra, Ayrighuch, BezekRengi;
         public string[] Fontlar;
         public string[] MawzuFontlar;   // null bolsa "Asasiy Font" ishlitilidu
         public bool Qelin;
@@ -203,20 +203,20 @@ namespace UyghurEditPP
 
         public static readonly KartUslubi[] Uslublar = new KartUslubi[]
         {
-            new KartUslubi { Isim="Qeshqer", Kind=0, Chegra=3, Ayrighuch=3, BezekRengi=0,
+            new KartUslubi { Isim="Qeshqer", Teg=0, Chegra=3, Ayrighuch=3, BezekRengi=0,
                 Fontlar=new string[]{ "UKIJ Tuz Tom", "UKIJ Tuz" }, MawzuFontlar=new string[]{ "UKIJ Sulus Tom" }, Qelin=false },
-            new KartUslubi { Isim="Kéche",  Kind=1, Chegra=4, Ayrighuch=2, BezekRengi=0,
+            new KartUslubi { Isim="Kéche",  Teg=1, Chegra=4, Ayrighuch=2, BezekRengi=0,
                 Fontlar=new string[]{ "UKIJ Nasq", "UKIJ Tuz" }, Qelin=true },
-            new KartUslubi { Isim="Qeghez", Kind=8, Chegra=2, Ayrighuch=2, BezekRengi=0,
+            new KartUslubi { Isim="Qeghez", Teg=8, Chegra=2, Ayrighuch=2, BezekRengi=0,
                 Fontlar=new string[]{ "UKIJ Tuz Kitab", "UKIJ Tuz" }, Qelin=false },
-            new KartUslubi { Isim="Xettatliq", Kind=5, Chegra=3, Ayrighuch=5, BezekRengi=0,
+            new KartUslubi { Isim="Xettatliq", Teg=5, Chegra=3, Ayrighuch=5, BezekRengi=0,
                 Fontlar=new string[]{ "UKIJ Nasq", "UKIJ Tuz" },
                 MawzuFontlar=new string[]{ "UKIJ Diwani", "UKIJ Sulus Tom" }, Qelin=false },
-            new KartUslubi { Isim="Zamaniwi", Kind=4, Chegra=5, Ayrighuch=1, BezekRengi=2,
+            new KartUslubi { Isim="Zamaniwi", Teg=4, Chegra=5, Ayrighuch=1, BezekRengi=2,
                 Fontlar=new string[]{ "UKIJ Ekran", "UKIJ Tuz Tom" }, Qelin=true },
-            new KartUslubi { Isim="Okyan",  Kind=2, Chegra=1, Ayrighuch=4, BezekRengi=1,
+            new KartUslubi { Isim="Okyan",  Teg=2, Chegra=1, Ayrighuch=4, BezekRengi=1,
                 Fontlar=new string[]{ "UKIJ Tuz Tom", "UKIJ Tuz" }, Qelin=false },
-            new KartUslubi { Isim="Addiy",  Kind=7, Chegra=0, Ayrighuch=4, BezekRengi=2,
+            new KartUslubi { Isim="Addiy",  Teg=7, Chegra=0, Ayrighuch=4, BezekRengi=2,
                 Fontlar=new string[]{ "UKIJ Tuz" }, Qelin=false }
         };
 
@@ -247,9 +247,9 @@ namespace UyghurEditPP
         public static void UslubniQollan(KartUslubi u, KartTengshiki k)
         {
             // Applying a style always switches the background to a preset, even if an image was
-            // chosen. The style's Kind becomes the preset index.
+            // chosen. The style's Teg becomes the preset index.
             k.TegTuri = TegTuri.Teyyar;
-            k.Teg = u.Kind; k.Chegra = u.Chegra; k.Ayrighuch = u.Ayrighuch; k.BezekRengi = u.BezekRengi; k.Qelin = u.Qelin;
+            k.Teg = u.Teg; k.Chegra = u.Chegra; k.Ayrighuch = u.Ayrighuch; k.BezekRengi = u.BezekRengi; k.Qelin = u.Qelin;
             k.XetRengiAvto = true;
             // The first installed font in the list wins. If none is installed, the current font is
             // kept.

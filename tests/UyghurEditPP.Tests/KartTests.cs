@@ -44,7 +44,7 @@ public class KartTests
         Kart.Fontlar.Add("Kart Sinaq B");
         var u = new KartUslubi
         {
-            Kind = 7, Chegra = 2, Fontlar = new[] { "Kart Yoq", "Kart Sinaq A", "Kart Sinaq B" },
+            Teg = 7, Chegra = 2, Fontlar = new[] { "Kart Yoq", "Kart Sinaq A", "Kart Sinaq B" },
             MawzuFontlar = new[] { "Kart Yoq", "Kart Sinaq B" }
         };
         var k = new KartTengshiki { TegTuri = TegTuri.Resim, XetRengiAvto = false };
