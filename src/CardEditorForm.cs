@@ -239,11 +239,10 @@ namespace UyghurEditPP
             gOlchemler = Taxta(Tema.Scale(170), Tema.Scale(70), false);
             foreach (KartOlchimi olchem in Kart.Olchemler)
             {
-                KartOlchimi o = olchem;
                 gOlchemler.Turler.Add(new TallashTaxtisi.TileItem
                 {
                     Izahat = T(olchem.Isim) + " · " + olchem.Width + " × " + olchem.Height,
-                    Painter = delegate(Graphics g, Rectangle r) { OlchemBelgisi(g, r, o); }
+                    Painter = delegate(Graphics g, Rectangle r) { OlchemBelgisi(g, r, olchem); }
                 });
             }
             gOlchemler.Tallandi += delegate(int i)
@@ -316,7 +315,7 @@ namespace UyghurEditPP
 
             Bolek(qatlar, T("Xet nusxisi"));
             gFont = PremiumDialog.TizimQutisi();
-            ((PremiumTizim)(object)gFont).XetKorset = true; // her biri öz xéti bilen
+            ((PremiumTizim)gFont).XetKorset = true; // her biri öz xéti bilen
             // Fonts whose names start with "UKIJ" come first. The rest follow in name order.
             string[] fontlar = Kart.Fontlar.OrderBy(f =>
                 f.StartsWith("UKIJ", StringComparison.OrdinalIgnoreCase) ? 0 : 1).ThenBy(f => f).ToArray();
@@ -332,7 +331,7 @@ namespace UyghurEditPP
             qatlar.Add(gFont);
             Boshluq(qatlar, 8);
             gMawzuFont = PremiumDialog.TizimQutisi();
-            ((PremiumTizim)(object)gMawzuFont).XetKorset = true;
+            ((PremiumTizim)gMawzuFont).XetKorset = true;
             // Index 0 is the "same as body text" entry, so every real font in this box is shifted
             // by one.
             gMawzuFont.Items.Add(T("Asasiy tékist bilen birxil"));
