@@ -80,7 +80,7 @@ namespace UyghurEditPP
             // edits produces a single render once input pauses.
             gWaqit.Tick += delegate { gWaqit.Stop(); KorunushniSiz(); };
 
-            Control ong2 = TengsheklarniYasa();
+            Control tengsheklar = TengsheklarniYasa();
             var ast = new Panel { Dock = DockStyle.Bottom, Height = Tema.Scale(68), BackColor = Tema.Qara1 };
             ast.Paint += delegate(object s, PaintEventArgs e)
             {
@@ -129,7 +129,7 @@ namespace UyghurEditPP
             // the last control to the first, so the edge panels take their space first and the
             // preview fills what remains.
             Controls.Add(gKorunush);
-            Controls.Add(ong2);
+            Controls.Add(tengsheklar);
             Controls.Add(ast);
             // While gYuklewatidu is true, the change handlers skip writing back to Tengshek. This
             // keeps them from overwriting settings while the controls are being filled from
@@ -858,7 +858,7 @@ namespace UyghurEditPP
                     bool jpeg = d.FilterIndex == 2 || d.FileName.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase)
                         || d.FileName.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase);
                     var betler = KartSizghuchi.Betler(Tengshek);
-                    string kaltek = System.IO.Path.GetDirectoryName(d.FileName);
+                    string qisquch = System.IO.Path.GetDirectoryName(d.FileName);
                     string asas = System.IO.Path.GetFileNameWithoutExtension(d.FileName);
                     string kengeytme = System.IO.Path.GetExtension(d.FileName);
                     for (int i = 0; i < betler.Count; i++)
@@ -866,13 +866,13 @@ namespace UyghurEditPP
                         // With several pages, a number is added to each file name, for example
                         // card.png becomes card-1.png, card-2.png and so on. A single page keeps
                         // the chosen name exactly.
-                        string yol = betler.Count == 1 ? d.FileName : System.IO.Path.Combine(kaltek, asas + "-" + (i + 1) + kengeytme);
+                        string yol = betler.Count == 1 ? d.FileName : System.IO.Path.Combine(qisquch, asas + "-" + (i + 1) + kengeytme);
                         bool dummy;
                         using (Bitmap b = KartSizghuchi.RenderCard(betler[i], 1f, out dummy)) ResimSaqla(b, yol, jpeg);
                     }
                     Halet(betler.Count == 1
                         ? T("Saqlandi") + ": " + d.FileName
-                        : string.Format(T("{0} bet saqlandi: {1}"), betler.Count, kaltek));
+                        : string.Format(T("{0} bet saqlandi: {1}"), betler.Count, qisquch));
                 }
                 catch (Exception ex)
                 {
@@ -890,13 +890,13 @@ namespace UyghurEditPP
                 {
                     // The clipboard gets both a flattened bitmap and a "PNG" stream. Programs that
                     // read PNG keep transparency, and the others get the white-backed copy.
-                    var obj = new DataObject();
-                    obj.SetImage(rgb);
+                    var data = new DataObject();
+                    data.SetImage(rgb);
                     var ms = new System.IO.MemoryStream();
                     b.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                    obj.SetData("PNG", false, ms);
+                    data.SetData("PNG", false, ms);
                     // Passing true keeps the data on the clipboard after this program exits.
-                    Clipboard.SetDataObject(obj, true);
+                    Clipboard.SetDataObject(data, true);
                 }
                 Halet(string.Format(T("Köchürüldi: {0} yaki bashqa programmigha chaplang ({1})."),
                     "Telegram, Facebook", "Ctrl+V"));
@@ -1036,10 +1036,10 @@ namespace UyghurEditPP
             float logo = Tema.Scale(7);
             // orni % 3 picks the column: 0 is right, 1 is centre, 2 is left. Indexes 0 to 2 are
             // the top row and 3 to 5 the bottom row, matching the order of ornilar.
-            float tik = orni % 3 == 0 ? karta.Right - logo - Tema.Scale(3)
+            float x = orni % 3 == 0 ? karta.Right - logo - Tema.Scale(3)
                 : orni % 3 == 2 ? karta.Left + Tema.Scale(3) : karta.Left + (karta.Width - logo) / 2;
-            float dalde = orni <= 2 ? karta.Top + Tema.Scale(3) : karta.Bottom - logo - Tema.Scale(3);
-            Tema.Toldur(g, new RectangleF(tik, dalde, logo, logo), Tema.Blue1, Tema.Scale(2));
+            float y = orni <= 2 ? karta.Top + Tema.Scale(3) : karta.Bottom - logo - Tema.Scale(3);
+            Tema.Toldur(g, new RectangleF(x, y, logo, logo), Tema.Blue1, Tema.Scale(2));
         }
 
         private void OlchemBelgisi(Graphics g, Rectangle r, KartOlchimi o)
@@ -1055,14 +1055,14 @@ namespace UyghurEditPP
             Tema.Chegrila(g, grt, Tema.Blue1, Tema.Scale(3), 1.4f);
             // The text starts after the icon square plus a 10 scaled-pixel gap. In right-to-left
             // mode it starts from the left edge instead.
-            int soghuluk = Tema.Scale(10) + belgi;
-            Rectangle mәrkizi = new Rectangle(gOng ? r.X : r.X + soghuluk, r.Y + Tema.Scale(2), r.Width - soghuluk, r.Height / 2);
-            using (Font sten = new Font("Segoe UI Semibold", Tema.Scale(14), FontStyle.Regular, GraphicsUnit.Pixel))
-                TextRenderer.DrawText(g, o.Nisbet, sten, mәrkizi, Tema.Text,
+            int chekinish = Tema.Scale(10) + belgi;
+            Rectangle ustunki = new Rectangle(gOng ? r.X : r.X + chekinish, r.Y + Tema.Scale(2), r.Width - chekinish, r.Height / 2);
+            using (Font chongXet = new Font("Segoe UI Semibold", Tema.Scale(14), FontStyle.Regular, GraphicsUnit.Pixel))
+                TextRenderer.DrawText(g, o.Nisbet, chongXet, ustunki, Tema.Text,
                     TextFormatFlags.NoPadding | TextFormatFlags.Bottom | TextFormatFlags.SingleLine | (gOng ? TextFormatFlags.Right : 0));
-            Rectangle pastki = new Rectangle(mәrkizi.X, r.Y + r.Height / 2 + Tema.Scale(2), mәrkizi.Width, r.Height / 2 - Tema.Scale(2));
-            using (Font tіq = new Font("Segoe UI", Tema.Scale(10.5f), FontStyle.Regular, GraphicsUnit.Pixel))
-                TextRenderer.DrawText(g, o.Supa, tіq, pastki, Tema.TextMuted,
+            Rectangle pastki = new Rectangle(ustunki.X, r.Y + r.Height / 2 + Tema.Scale(2), ustunki.Width, r.Height / 2 - Tema.Scale(2));
+            using (Font kichikXet = new Font("Segoe UI", Tema.Scale(10.5f), FontStyle.Regular, GraphicsUnit.Pixel))
+                TextRenderer.DrawText(g, o.Supa, kichikXet, pastki, Tema.TextMuted,
                     TextFormatFlags.NoPadding | TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis | (gOng ? TextFormatFlags.Right : 0));
         }
 
@@ -1116,18 +1116,18 @@ namespace UyghurEditPP
             // Picture backgrounds always count as dark.
             bool yoruq = Kart.Brightness(r1, r2) > 0.6 && Tengshek.TegTuri != TegTuri.Resim;
             Tegrengi(g, r, r1, r2, bulung);
-            Color rus = BezekRengi(Tengshek.BezekRengi, yoruq);
+            Color reng = BezekRengi(Tengshek.BezekRengi, yoruq);
             g.SmoothingMode = SmoothingMode.AntiAlias;
             RectangleF k = RectangleF.Inflate(r, -Tema.Scale(7), -Tema.Scale(7));
             // The line width never drops below 1 pixel, even at small display scaling.
-            float qelinq = Math.Max(1, Tema.Scale(1.2f));
-            using (Pen qelem = new Pen(rus, qelinq))
-            using (SolidBrush tolgholi = new SolidBrush(rus))
+            float qelinliq = Math.Max(1, Tema.Scale(1.2f));
+            using (Pen qelem = new Pen(reng, qelinliq))
+            using (SolidBrush tolgholi = new SolidBrush(reng))
             {
                 switch (uslub)
                 {
                     case 0:
-                        using (Pen p = new Pen(Color.FromArgb(70, rus), qelinq) { DashStyle = DashStyle.Dash })
+                        using (Pen p = new Pen(Color.FromArgb(70, reng), qelinliq) { DashStyle = DashStyle.Dash })
                             g.DrawRectangle(p, k.X, k.Y, k.Width, k.Height);
                         break;
                     case 1: // Yumilaq burjek
@@ -1135,23 +1135,23 @@ namespace UyghurEditPP
                             g.DrawPath(qelem, path);
                         break;
                     case 2: // Qosh chegralim
-                        using (Pen p = new Pen(rus, qelinq * 2)) g.DrawRectangle(p, k.X, k.Y, k.Width, k.Height);
+                        using (Pen p = new Pen(reng, qelinliq * 2)) g.DrawRectangle(p, k.X, k.Y, k.Width, k.Height);
                         g.DrawRectangle(qelem, k.X + Tema.Scale(4), k.Y + Tema.Scale(4), k.Width - Tema.Scale(8), k.Height - Tema.Scale(8));
                         break;
                     case 3:
                         // Each corner arm is 32% of the frame width. The four sign pairs below
                         // mirror one shape into every corner.
                         float u = k.Width * 0.32f;
-                        foreach (PointF grz in new[] { new PointF(1, 1), new PointF(-1, 1), new PointF(1, -1), new PointF(-1, -1) })
+                        foreach (PointF yon in new[] { new PointF(1, 1), new PointF(-1, 1), new PointF(1, -1), new PointF(-1, -1) })
                         {
-                            float x = grz.X > 0 ? k.Left : k.Right, y = grz.Y > 0 ? k.Top : k.Bottom;
+                            float x = yon.X > 0 ? k.Left : k.Right, y = yon.Y > 0 ? k.Top : k.Bottom;
                             g.DrawLines(qelem, new[] {
-                                new PointF(x, y + grz.Y * u), new PointF(x, y), new PointF(x + grz.X * u, y) });
+                                new PointF(x, y + yon.Y * u), new PointF(x, y), new PointF(x + yon.X * u, y) });
                             float o = Tema.Scale(4);
-                            g.FillPolygon(tolgholi, new[] { new PointF(x + grz.X * (o + 2), y + grz.Y * 2),
-                                new PointF(x + grz.X * (2 * o + 2), y + grz.Y * (o + 2)),
-                                new PointF(x + grz.X * (o + 2), y + grz.Y * (2 * o + 2)),
-                                new PointF(x + grz.X * 2, y + grz.Y * (o + 2)) });
+                            g.FillPolygon(tolgholi, new[] { new PointF(x + yon.X * (o + 2), y + yon.Y * 2),
+                                new PointF(x + yon.X * (2 * o + 2), y + yon.Y * (o + 2)),
+                                new PointF(x + yon.X * (o + 2), y + yon.Y * (2 * o + 2)),
+                                new PointF(x + yon.X * 2, y + yon.Y * (o + 2)) });
                         }
                         break;
                     case 4:
@@ -1164,12 +1164,12 @@ namespace UyghurEditPP
                             // (i + 0.5) / 4 spaces four stars evenly along each side at 12.5%,
                             // 37.5%, 62.5% and 87.5%. They sit in the middle of the gap between
                             // the two rectangles.
-                            float fik = (i + 0.5f) / nuqtiSani;
-                            foreach (PointF mәrkiz in new[] { new PointF(k.X + k.Width * fik, k.Y + ichkiY / 2),
-                                new PointF(k.X + k.Width * fik, k.Bottom - ichkiY / 2),
-                                new PointF(k.X + ichkiY / 2, k.Y + k.Height * fik),
-                                new PointF(k.Right - ichkiY / 2, k.Y + k.Height * fik) })
-                                Yultuzche(g, tolgholi, mәrkiz.X, mәrkiz.Y, ichkiY * 0.38f);
+                            float ulush = (i + 0.5f) / nuqtiSani;
+                            foreach (PointF merkiz in new[] { new PointF(k.X + k.Width * ulush, k.Y + ichkiY / 2),
+                                new PointF(k.X + k.Width * ulush, k.Bottom - ichkiY / 2),
+                                new PointF(k.X + ichkiY / 2, k.Y + k.Height * ulush),
+                                new PointF(k.Right - ichkiY / 2, k.Y + k.Height * ulush) })
+                                Yultuzche(g, tolgholi, merkiz.X, merkiz.Y, ichkiY * 0.38f);
                         }
                         break;
                     case 5: // Yarimchaq agh
@@ -1180,7 +1180,7 @@ namespace UyghurEditPP
                             g.FillPath(br, path);
                         break;
                     case 6: // Nuqtiluq sizik
-                        using (Pen p = new Pen(rus, qelinq * 1.6f) { DashStyle = DashStyle.Dot })
+                        using (Pen p = new Pen(reng, qelinliq * 1.6f) { DashStyle = DashStyle.Dot })
                         using (GraphicsPath path = Tema.YumilaqTikTotbulung(k, Tema.Scale(5)))
                             g.DrawPath(p, path);
                         break;
