@@ -403,9 +403,9 @@ namespace UyghurEditPP
         static void IslamiyChegra(SharpDX.Direct2D1.RenderTarget rt, SolidColorBrush br, RectangleF R, float u)
         {
             float B = 40f * u;
-            var i2 = Ich(R, B);
+            var ichki = Ich(R, B);
             rt.DrawRectangle(Tik(R), br, 2.2f * u);
-            rt.DrawRectangle(Tik(i2), br, 2.2f * u);
+            rt.DrawRectangle(Tik(ichki), br, 2.2f * u);
             float yr = B * .36f, cen = B / 2f;
             foreach (var pt in new[] { V(R.Left + cen, R.Top + cen), V(R.Right - cen, R.Top + cen), V(R.Left + cen, R.Bottom - cen), V(R.Right - cen, R.Bottom - cen) })
             {
@@ -421,8 +421,8 @@ namespace UyghurEditPP
                 for (int k = 0; k < n; k++)
                 {
                     float t = (k + .5f) / n;
-                    float a = x1 + (x2 - x1) * t, b = y1 + (y2 - y1) * t;
-                    Yultuz(rt, br, a, b, yr, .62f);
+                    float x = x1 + (x2 - x1) * t, y = y1 + (y2 - y1) * t;
+                    Yultuz(rt, br, x, y, yr, .62f);
                     if (k < n - 1)
                     {
                         float t2 = (k + 1f) / n;
@@ -430,18 +430,17 @@ namespace UyghurEditPP
                     }
                 }
             };
-            float cb = cen;
-            bog(R.Left + B, R.Top + cb, R.Right - B, R.Top + cb);
-            bog(R.Left + B, R.Bottom - cb, R.Right - B, R.Bottom - cb);
-            bog(R.Left + cb, R.Top + B, R.Left + cb, R.Bottom - B);
-            bog(R.Right - cb, R.Top + B, R.Right - cb, R.Bottom - B);
+            bog(R.Left + B, R.Top + cen, R.Right - B, R.Top + cen);
+            bog(R.Left + B, R.Bottom - cen, R.Right - B, R.Bottom - cen);
+            bog(R.Left + cen, R.Top + B, R.Left + cen, R.Bottom - B);
+            bog(R.Right - cen, R.Top + B, R.Right - cen, R.Bottom - B);
         }
 
         static void AyrighuchniSiz(SharpDX.Direct2D1.RenderTarget rt, int uslub, float cx, float cy, float ken,
             float u, RawColor4 reng)
         {
             if (uslub <= 0) return;
-            float a = ken / 2f;
+            float yerimKen = ken / 2f;
             using (var br = new SolidColorBrush(rt, reng))
             {
                 var ss = new SharpDX.Direct2D1.StrokeStyleProperties
@@ -451,18 +450,18 @@ namespace UyghurEditPP
                     switch (uslub)
                     {
                         case 1:
-                            rt.DrawLine(V(cx - a, cy), V(cx + a, cy), br, 2.6f * u, strk);
+                            rt.DrawLine(V(cx - yerimKen, cy), V(cx + yerimKen, cy), br, 2.6f * u, strk);
                             break;
                         case 2:
-                            rt.DrawLine(V(cx - a, cy), V(cx - 34 * u, cy), br, 2f * u, strk);
-                            rt.DrawLine(V(cx + 34 * u, cy), V(cx + a, cy), br, 2f * u, strk);
+                            rt.DrawLine(V(cx - yerimKen, cy), V(cx - 34 * u, cy), br, 2f * u, strk);
+                            rt.DrawLine(V(cx + 34 * u, cy), V(cx + yerimKen, cy), br, 2f * u, strk);
                             Almas(rt, br, cx, cy, 12 * u);
                             Almas(rt, br, cx - 23 * u, cy, 5 * u);
                             Almas(rt, br, cx + 23 * u, cy, 5 * u);
                             break;
                         case 3:
-                            rt.DrawLine(V(cx - a, cy), V(cx - 28 * u, cy), br, 2f * u, strk);
-                            rt.DrawLine(V(cx + 28 * u, cy), V(cx + a, cy), br, 2f * u, strk);
+                            rt.DrawLine(V(cx - yerimKen, cy), V(cx - 28 * u, cy), br, 2f * u, strk);
+                            rt.DrawLine(V(cx + 28 * u, cy), V(cx + yerimKen, cy), br, 2f * u, strk);
                             Yultuz(rt, br, cx, cy, 15 * u, .55f);
                             break;
                         case 4:
@@ -475,13 +474,13 @@ namespace UyghurEditPP
                                 using (var s = dalba.Open())
                                 {
                                     int n = 48;
-                                    s.BeginFigure(V(cx - a, cy), FigureBegin.Hollow);
+                                    s.BeginFigure(V(cx - yerimKen, cy), FigureBegin.Hollow);
                                     for (int k = 1; k <= n; k++)
                                     {
                                         float t = (float)k / n;
                                         // Seven full sine periods across the divider width, with
                                         // an amplitude of 6.5u.
-                                        s.AddLine(V(cx - a + ken * t, cy + (float)Math.Sin(t * Math.PI * 7) * 6.5f * u));
+                                        s.AddLine(V(cx - yerimKen + ken * t, cy + (float)Math.Sin(t * Math.PI * 7) * 6.5f * u));
                                     }
                                     s.EndFigure(FigureEnd.Open);
                                     s.Close();
@@ -823,8 +822,8 @@ namespace UyghurEditPP
                 if (i + lo < tokenlar.Count)
                     for (int t = lo; t >= Math.Max(1, (int)(lo * .6)); t--)
                     {
-                        var bb = tokenlar[i + t - 1].TrimEnd();
-                        if (bb.Length > 0 && ".!?؟…:؛".IndexOf(bb[bb.Length - 1]) >= 0)
+                        var token = tokenlar[i + t - 1].TrimEnd();
+                        if (token.Length > 0 && ".!?؟…:؛".IndexOf(token[token.Length - 1]) >= 0)
                         { lo = t; break; }
                     }
                 bet.Add(string.Concat(tokenlar.GetRange(i, lo)).Trim());
