@@ -29,10 +29,10 @@ namespace UyghurEditPP
         private static readonly Dictionary<string, Bitmap> gResimler = new Dictionary<string, Bitmap>();
         private static Bitmap Resim(string e, int px)
         {
-            Bitmap b;
-            string a = e + "|" + px;
-            if (!gResimler.TryGetValue(a, out b)) { b = KartSizghuchi.EmojiResimi(e, px); gResimler[a] = b; }
-            return b;
+            Bitmap resim;
+            string achquch = e + "|" + px;
+            if (!gResimler.TryGetValue(achquch, out resim)) { resim = KartSizghuchi.EmojiResimi(e, px); gResimler[achquch] = resim; }
+            return resim;
         }
         private int gBolek;
         private const int Ston = 8;
