@@ -17,7 +17,7 @@ namespace UyghurEditPP
         /// The control owns the assigned bitmap. Replacing it disposes the previous one unless it
         /// is the same instance, so callers must not keep using an image after replacing it.
         /// </summary>
-        public new Bitmap Resim
+        public Bitmap Resim
         {
             get { return gResim; }
             set
@@ -70,11 +70,11 @@ namespace UyghurEditPP
                 {
                     int k = Tema.Scale(30);
                     int mk = malya + Tema.Scale(26);
-                    int mark = Width / 2;
+                    int ottura = Width / 2;
                     // The arrow hit rectangles are only updated while painting with more than one
                     // page. The mouse handlers therefore check BetSani > 1 before using them.
-                    gAldinqi = new Rectangle(mark - Tema.Scale(60) - k, mk, k, k);
-                    gKeyinki = new Rectangle(mark + Tema.Scale(60), mk, k, k);
+                    gAldinqi = new Rectangle(ottura - Tema.Scale(60) - k, mk, k, k);
+                    gKeyinki = new Rectangle(ottura + Tema.Scale(60), mk, k, k);
                     // The U flag is set from gUstide, where -1 means the previous arrow and 1
                     // means the next arrow. An arrow at the first or last page is drawn dimmed and
                     // does not highlight.
@@ -85,9 +85,9 @@ namespace UyghurEditPP
                         Tema.Chegrila(g, o.R, Tema.Chegra, k / 2f, 1);
                         Belge.Siz(g, o.B, Tema.Scale(12), o.Bar ? (o.U ? Tema.UrghuXet : Tema.Text) : Tema.TextBright, o.R);
                     }
-                    using (Font jq = new Font(Font, FontStyle.Bold))
-                        TextRenderer.DrawText(g, (CurrentBet + 1) + " / " + BetSani, jq,
-                            new Rectangle(mark - Tema.Scale(56), mk, Tema.Scale(112), k), Tema.Text,
+                    using (Font qelin = new Font(Font, FontStyle.Bold))
+                        TextRenderer.DrawText(g, (CurrentBet + 1) + " / " + BetSani, qelin,
+                            new Rectangle(ottura - Tema.Scale(56), mk, Tema.Scale(112), k), Tema.Text,
                             TextFormatFlags.HorizontalCenter | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter);
                     // Moves the warning line below the page row when that row is shown.
                     malya += Tema.Scale(32);
