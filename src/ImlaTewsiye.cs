@@ -88,11 +88,11 @@ namespace UyghurEditPP
                 VerticalAlignment = VerticalAlignment.Center,
                 Margin = new Thickness(12, 0, 0, 0)
             };
-            DockPanel p1 = new DockPanel { LastChildFill = false, Margin = new Thickness(10, 7, 10, 5) };
+            DockPanel bashQismi = new DockPanel { LastChildFill = false, Margin = new Thickness(10, 7, 10, 5) };
             DockPanel.SetDock(gSerlewhe, Dock.Left);
             DockPanel.SetDock(gXataXet, Dock.Right);
-            p1.Children.Add(gSerlewhe);
-            p1.Children.Add(gXataXet);
+            bashQismi.Children.Add(gSerlewhe);
+            bashQismi.Children.Add(gXataXet);
 
             gTizim = new StackPanel { Margin = new Thickness(5, 0, 5, 0) };
 
@@ -118,18 +118,18 @@ namespace UyghurEditPP
                 LughetkeQosh();
             };
 
-            DockPanel p2 = new DockPanel { LastChildFill = false, Margin = new Thickness(10, 0, 10, 7) };
+            DockPanel ayaghQismi = new DockPanel { LastChildFill = false, Margin = new Thickness(10, 0, 10, 7) };
             DockPanel.SetDock(gIzahat, Dock.Left);
             DockPanel.SetDock(gQoshKnopka, Dock.Right);
-            p2.Children.Add(gIzahat);
-            p2.Children.Add(gQoshKnopka);
+            ayaghQismi.Children.Add(gIzahat);
+            ayaghQismi.Children.Add(gQoshKnopka);
 
-            StackPanel tizim1 = new StackPanel();
-            tizim1.Children.Add(p1);
-            tizim1.Children.Add(gAyrighuch1);
-            tizim1.Children.Add(gTizim);
-            tizim1.Children.Add(gAyrighuch2);
-            tizim1.Children.Add(p2);
+            StackPanel mezmun = new StackPanel();
+            mezmun.Children.Add(bashQismi);
+            mezmun.Children.Add(gAyrighuch1);
+            mezmun.Children.Add(gTizim);
+            mezmun.Children.Add(gAyrighuch2);
+            mezmun.Children.Add(ayaghQismi);
 
             gKart = new Border
             {
@@ -140,7 +140,7 @@ namespace UyghurEditPP
                 Margin = new Thickness(4, 2, 16, 16),
                 MinWidth = 230,
                 MaxWidth = 460,
-                Child = tizim1,
+                Child = mezmun,
                 Effect = new DropShadowEffect
                 {
                     BlurRadius = 14,
