@@ -732,11 +732,11 @@ namespace UyghurEditPP
             }
 
             var view = gEditor.TextArea.TextView;
-            TextLocation kachoramke = gEditor.Document.GetLocation(gLenger.Offset);
+            TextLocation lengerOrni = gEditor.Document.GetLocation(gLenger.Offset);
 
             // The bottom of the word's line, less the scroll offset, gives a position relative to
             // the text view, matching PlacementMode.Relative with the view as target.
-            Point pos = view.GetVisualPosition(new TextViewPosition(kachoramke), Rendering.VisualYPosition.LineBottom) - view.ScrollOffset;
+            Point pos = view.GetVisualPosition(new TextViewPosition(lengerOrni), Rendering.VisualYPosition.LineBottom) - view.ScrollOffset;
             // When the anchored word scrolls out of the visible area the popup is closed without
             // clearing the anchor, so a later scroll back in reopens it at the same word.
             if (pos.Y < 0 || pos.Y > view.ActualHeight)
