@@ -10,7 +10,7 @@ namespace UyghurEditPP
         const int WM_NULL = 0x00;
         const int WM_SETFONT = 0x30;
         const int WM_FONTCHANGE = 0x1D;
-        const int WM_MOUSEDOWN = 513;
+        const int WM_LBUTTONDOWN = 513;
 
         const int TCM_FIRST = 0x1300;
         const int TCM_HITTEST = TCM_FIRST + 13;
@@ -122,9 +122,9 @@ namespace UyghurEditPP
 
                 // The close test runs before base.WndProc. If base handled the click first, the
                 // tab would already be selected and could be removed after focus changed.
-                if (m.Msg == WM_MOUSEDOWN && !DesignMode && HotTabIndex >= 0 && HotTabIndex < TabCount)
+                if (m.Msg == WM_LBUTTONDOWN && !DesignMode && HotTabIndex >= 0 && HotTabIndex < TabCount)
                 {
-                    // The cursor is read again here because WM_MOUSEDOWN's lParam is not decoded.
+                    // The cursor is read again here because WM_LBUTTONDOWN's lParam is not decoded.
                     // HotTabIndex comes from the last mouse move.
                     Point mousePosition = PointToClient(Cursor.Position);
 
