@@ -150,9 +150,9 @@ namespace UyghurEditPP
             {
                 // The old region is kept and disposed only after the new one is assigned, so the
                 // popup is never left pointing at a disposed region.
-                var köreng = gQalqip.Region;
+                var konaRayon = gQalqip.Region;
                 gQalqip.Region = new Region(yol);
-                if (köreng != null) köreng.Dispose();
+                if (konaRayon != null) konaRayon.Dispose();
             }
             gTizimlik.Focus();
             Invalidate();
@@ -189,18 +189,18 @@ namespace UyghurEditPP
             if (!XetKorset) return;
             // The font preview takes two fifths of the text area, on the left for right-to-left
             // and on the right otherwise, opposite the item name.
-            int genglik = s.Width * 2 / 5;
-            Rectangle nusxa = Ong ? new Rectangle(s.X, s.Y, genglik, s.Height) : new Rectangle(s.Right - genglik, s.Y, genglik, s.Height);
+            int kenglik = s.Width * 2 / 5;
+            Rectangle nusxa = Ong ? new Rectangle(s.X, s.Y, kenglik, s.Height) : new Rectangle(s.Right - kenglik, s.Y, kenglik, s.Height);
             try
             {
                 // Each entry's text is used as a font family name; creating the font or drawing
                 // with it may throw, and the empty catch then drops only the preview for that row.
-                using (Font y = new Font(matin, Font.Size))
+                using (Font nusxaFont = new Font(matin, Font.Size))
                 {
                     // Clipping keeps the sample text inside its slot so it cannot run over the
                     // item name.
                     g.SetClip(nusxa);
-                    TextRenderer.DrawText(g, "ئابت Abc", y, nusxa, Tema.TextMuted,
+                    TextRenderer.DrawText(g, "ئابت Abc", nusxaFont, nusxa, Tema.TextMuted,
                         (Ong ? TextFormatFlags.Left : TextFormatFlags.Right) | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix);
                     g.ResetClip();
                 }
@@ -229,12 +229,12 @@ namespace UyghurEditPP
             using (Pen qelem = new Pen(fokus ? Tema.Blue1 : Tema.Chegra, fokus ? 1.6f : 1f))
                 g.DrawPath(qelem, yol);
 
-            int oqsaqlash = Tema.Scale(34);
-            Rectangle btn = Ong ? new Rectangle(0, 0, oqsaqlash, Height) : new Rectangle(Width - oqsaqlash, 0, oqsaqlash, Height);
+            int knopkaKenglik = Tema.Scale(34);
+            Rectangle btn = Ong ? new Rectangle(0, 0, knopkaKenglik, Height) : new Rectangle(Width - knopkaKenglik, 0, knopkaKenglik, Height);
             Belge.Siz(g, "\uE70D", Tema.Scale(12), Tema.TextMuted, btn);
             string matin = SelectedIndex >= 0 ? GetItemText(SelectedItem) : "";
-            Rectangle teks = Ong ? new Rectangle(oqsaqlash, 0, Width - oqsaqlash - Tema.Scale(12), Height)
-                                 : new Rectangle(Tema.Scale(12), 0, Width - oqsaqlash - Tema.Scale(12), Height);
+            Rectangle teks = Ong ? new Rectangle(knopkaKenglik, 0, Width - knopkaKenglik - Tema.Scale(12), Height)
+                                 : new Rectangle(Tema.Scale(12), 0, Width - knopkaKenglik - Tema.Scale(12), Height);
             TextRenderer.DrawText(g, matin, Font, teks, Tema.Text,
                 TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix
                 | (Ong ? (TextFormatFlags.RightToLeft | TextFormatFlags.Right) : TextFormatFlags.Left));
@@ -596,17 +596,17 @@ namespace UyghurEditPP
                 {
                     // Each visual line is matched on its own text, so a match that crosses from
                     // one visual line to the next is not highlighted.
-                    int putunBash = line.FirstDocumentLine.Offset, putunAQter = line.LastDocumentLine.EndOffset;
-                    if (putunAQter <= putunBash) continue;
-                    string matin = hujjet.GetText(putunBash, putunAQter - putunBash);
+                    int putunBash = line.FirstDocumentLine.Offset, putunAyaq = line.LastDocumentLine.EndOffset;
+                    if (putunAyaq <= putunBash) continue;
+                    string matin = hujjet.GetText(putunBash, putunAyaq - putunBash);
                     foreach (System.Text.RegularExpressions.Match m in RegexPattern.Matches(matin))
                     {
                         // Empty matches are skipped since they cover no text to paint.
                         if (m.Length == 0) continue;
                         // Match positions are relative to the extracted text, so the line's start
                         // offset is added to turn them back into document offsets.
-                        var putun = new UyghurEditPP.Document.TextSegment { StartOffset = putunBash + m.Index, Length = m.Length };
-                        foreach (var r in Rendering.BackgroundGeometryBuilder.GetRectsForSegment(textView, putun, false))
+                        var bolek = new UyghurEditPP.Document.TextSegment { StartOffset = putunBash + m.Index, Length = m.Length };
+                        foreach (var r in Rendering.BackgroundGeometryBuilder.GetRectsForSegment(textView, bolek, false))
                             dc.DrawRoundedRectangle(fon, qelem, r, 3, 3);
                     }
                 }
