@@ -380,11 +380,9 @@ namespace UyghurEditPP
 
             foreach (var c in new[] { gChongKichik, gPutunSoz, gQelip })
             {
-                // Copying to a local gives each handler its own button to toggle.
-                var k = c;
                 // Each option button toggles itself and then raises IzdeshOzgerdi so the search
                 // runs again with the new option.
-                k.Click += (s, e) => { k.Tallandi = !k.Tallandi; OzgerdiniChaqir(); };
+                c.Click += (s, e) => { c.Tallandi = !c.Tallandi; OzgerdiniChaqir(); };
             }
 
             IzdeshQutisi.Qutisi.TextChanged += (s, e) => OzgerdiniChaqir();
