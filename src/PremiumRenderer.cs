@@ -154,8 +154,7 @@ namespace UyghurEditPP
                 // with alpha 255 drops to about 82.
                 matrix.Matrix33 = 0.32f;
                 attrs.SetColorMatrix(matrix);
-                Rectangle rect = e.ImageRectangle;
-                e.Graphics.DrawImage(e.Image, rect, 0, 0, e.Image.Width, e.Image.Height, GraphicsUnit.Pixel, attrs);
+                e.Graphics.DrawImage(e.Image, e.ImageRectangle, 0, 0, e.Image.Width, e.Image.Height, GraphicsUnit.Pixel, attrs);
             }
         }
 
