@@ -201,7 +201,7 @@ namespace UyghurEditPP
             Bolek(tablo, "Til tallash");
             Qur(tablo, "Köznek tili", cmbTil = TizimQutisi());
             gTilKodliri = tillar.Select(t => t[0]).ToArray();
-            foreach (var til4 in tillar) cmbTil.Items.Add(til4[1]);
+            foreach (var t in tillar) cmbTil.Items.Add(t[1]);
             // A language code not found in the list gives -1, which falls back to the first entry.
             cmbTil.SelectedIndex = Math.Max(0, Array.IndexOf(gTilKodliri, til));
 
@@ -217,14 +217,14 @@ namespace UyghurEditPP
             });
             // Reng uslubi tallansa, Windows boyiche rejimi échiq bolsa uni
             // taqaydu, bolmisa tallanghan uslubni bildüridu.
-            gRengler.Tallandi += new Action<string>(a =>
+            gRengler.Tallandi += a =>
             {
                 // Choosing a colour style while system mode is on only switches system mode off;
                 // the switch's Ozgerdi handler then reports the new setting, so the style is
                 // announced once, not twice.
                 if (swWindows.Tallandi) swWindows.Tallandi = false;
                 else UslubniBildur();
-            });
+            };
 
             Qur(tablo, "Windows ning qoyuq/yoruq rejimigha egishish", swWindows
                 = new AlmashturghuchKnopka { Tallandi = windowsBoyiche });
@@ -232,8 +232,8 @@ namespace UyghurEditPP
 
             Qur(tablo, "Tehrirlesh xéti", cmbFont = TizimQutisi());
             ((PremiumTizim)cmbFont).XetKorset = true;
-            using (var guyuq = new System.Drawing.Text.InstalledFontCollection())
-                foreach (FontFamily ff in guyuq.Families.OrderBy(x => x.Name)) cmbFont.Items.Add(ff.Name);
+            using (var xetler = new System.Drawing.Text.InstalledFontCollection())
+                foreach (FontFamily ff in xetler.Families.OrderBy(x => x.Name)) cmbFont.Items.Add(ff.Name);
             int ind = cmbFont.Items.IndexOf(font);
             // If the saved font is not installed, UKIJ Tuz is chosen; if that is missing too, the
             // first font alphabetically.
