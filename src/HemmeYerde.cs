@@ -57,7 +57,7 @@ namespace UyghurEditPP
             return new INPUT
             {
                 type = 1, // INPUT_KEYBOARD
-                Payload = new InputUnion { Keyboard = new KEYBDINPUT { VirtualKey = (ushort)vk, dwFlags = ustige ? KEYEVENTF_KEYUP : (uint)0 } }
+                Payload = new InputUnion { Keyboard = new KEYBDINPUT { VirtualKey = (ushort)vk, dwFlags = ustige ? KEYEVENTF_KEYUP : 0 } }
             };
         }
 
@@ -299,8 +299,7 @@ public List<string> Tewsiyeler = new List<string>(); }
 
         private PremiumKnopka Knopka(KnopkaUslubi uslub, string xet)
         {
-            var kn = new PremiumKnopka { Uslub = uslub, Ong = gOng, Font = Font, Height = Tema.Scale(36), Text = xet };
-            return kn;
+            return new PremiumKnopka { Uslub = uslub, Ong = gOng, Font = Font, Height = Tema.Scale(36), Text = xet };
         }
 
         private void OngTerepke(Control c, int y, int pad)
