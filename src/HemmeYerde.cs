@@ -195,7 +195,7 @@ public List<string> Tewsiyeler = new List<string>(); }
                 : string.Format(t("{0} xata tépildi"), gXatalar.Count);
             gIzahat = uchur ?? (gXatasiz ? t("Barliq sözler imla lughitide bar.")
                 : t("Tewsiyeni tallang; «Almashturush» tüzitilgen tékistni eslidiki orun'gha qoyidu."));
-            int genE = Tema.Scale(92);
+            int egiz = Tema.Scale(92);
             var knYap = Knopka(KnopkaUslubi.Chegra, T("Taqash"));
             knYap.Click += (s, e) => Close();
             Controls.Add(knYap);
@@ -203,14 +203,14 @@ public List<string> Tewsiyeler = new List<string>(); }
             // after 4 s or 2.5 s.
             if (uchur != null || gXatasiz)
             {
-                ClientSize = new Size(en, genE + Tema.Scale(66));
+                ClientSize = new Size(en, egiz + Tema.Scale(66));
                 OngTerepke(knYap, ClientSize.Height - Tema.Scale(52), pad);
-                var zmx = new Timer { Interval = uchur != null ? 4000 : 2500 };
-                zmx.Tick += (s, e) => { zmx.Stop(); Close(); };
-                Shown += (s, e) => zmx.Start();
+                var waqit = new Timer { Interval = uchur != null ? 4000 : 2500 };
+                waqit.Tick += (s, e) => { waqit.Stop(); Close(); };
+                Shown += (s, e) => waqit.Start();
                 // The timer is not owned by a container, so it is disposed explicitly when the
                 // form closes.
-                FormClosed += (s, e) => zmx.Dispose();
+                FormClosed += (s, e) => waqit.Dispose();
                 return;
             }
             // ==================== Xata tizimi ====================
@@ -247,17 +247,17 @@ public List<string> Tewsiyeler = new List<string>(); }
             }
             // The list is cut off at 260 scaled units and scrolls beyond that; each row takes 42.
             int tizimE = Math.Min(y, Tema.Scale(260));
-            tizim.SetBounds(pad, genE, en - 2 * pad, tizimE);
+            tizim.SetBounds(pad, egiz, en - 2 * pad, tizimE);
             Controls.Add(tizim);
-            genE += tizimE + Tema.Scale(14);
+            egiz += tizimE + Tema.Scale(14);
 
             // Tüzitilgen tékist
             var lblNetije = new Label { Text = T("Tüzitilgen tékist"), AutoSize = false,
                 ForeColor = Tema.TextMuted, TextAlign = ContentAlignment.MiddleLeft };
             if (ong) lblNetije.RightToLeft = RightToLeft.Yes;
-            lblNetije.SetBounds(pad, genE, en - 2 * pad, Tema.Scale(24));
+            lblNetije.SetBounds(pad, egiz, en - 2 * pad, Tema.Scale(24));
             Controls.Add(lblNetije);
-            genE += Tema.Scale(26);
+            egiz += Tema.Scale(26);
             gNetijeQutisi = new TextBox { Multiline = true, ReadOnly = true, BorderStyle = BorderStyle.None,
                 BackColor = Tema.Qara2, ForeColor = Tema.Text, Font = new Font(Tema.UiFont, 11.5f),
                 ScrollBars = ScrollBars.None,
@@ -265,7 +265,7 @@ public List<string> Tewsiyeler = new List<string>(); }
             var ramka = new Panel { BackColor = Tema.Qara2, Padding = new Padding(Tema.Scale(10), Tema.Scale(8), Tema.Scale(10), Tema.Scale(8)) };
             ramka.Controls.Add(gNetijeQutisi);
             gNetijeQutisi.Dock = DockStyle.Fill;
-            ramka.SetBounds(pad, genE, en - 2 * pad, Tema.Scale(110));
+            ramka.SetBounds(pad, egiz, en - 2 * pad, Tema.Scale(110));
             ramka.Paint += (s, e) =>
             {
                 e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
@@ -273,7 +273,7 @@ public List<string> Tewsiyeler = new List<string>(); }
                     Tema.Chegra, Tema.Scale(6), 1);
             };
             Controls.Add(ramka);
-            genE += Tema.Scale(110) + Tema.Scale(18);
+            egiz += Tema.Scale(110) + Tema.Scale(18);
 
             // Almashturush / Köchürüsh knopkiliri
             var kAl = Knopka(KnopkaUslubi.Kok, T("Almashturush"));
@@ -282,7 +282,7 @@ public List<string> Tewsiyeler = new List<string>(); }
             kKo.Click += (s, e) => { Netije = HemmeYerdeNetije.Kochur; Close(); };
             Controls.Add(kAl); Controls.Add(kKo);
 
-            ClientSize = new Size(en, genE + Tema.Scale(52));
+            ClientSize = new Size(en, egiz + Tema.Scale(52));
             int yB = ClientSize.Height - Tema.Scale(52);
             int xTek = en - pad;
             // Buttons are placed from the right edge toward the left, with a 10-unit gap between
