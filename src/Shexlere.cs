@@ -200,10 +200,10 @@ namespace UyghurEditPP
             if (gTizim.SelectedItems.Count == 0) return;
             // The selection is copied first, because TizimniYengila clears the list items.
             List<string> tallan = gTizim.SelectedItems.Cast<string>().ToList();
-            string su = tallan.Count == 1
+            string soal = tallan.Count == 1
                 ? string.Format(T("«{0}» ni öchüremsiz?"), tallan[0])
                 : string.Format(T("{0} sözni öchüremsiz?"), tallan.Count);
-            if (MessageDialog.Show(this, su, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+            if (MessageDialog.Show(this, soal, Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
             foreach (string soz in tallan) gSozler.Remove(soz);
             IsChanged = true;
             TizimniYengila();
@@ -221,9 +221,9 @@ namespace UyghurEditPP
                     {
                         // Only the first space- or tab-separated token of each line is used; blank
                         // lines are skipped.
-                        string[] bş = qator.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (bş.Length == 0) continue;
-                        string soz = Normallashtur(bş[0]);
+                        string[] bolekler = qator.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (bolekler.Length == 0) continue;
+                        string soz = Normallashtur(bolekler[0]);
                         // Words from the file are added to gSozler as they are read, so a word
                         // repeated in the file is counted once.
                         if (soz.Length > 0 && !gSozler.Contains(soz)) { gSozler.Add(soz); qoshup++; }
@@ -268,10 +268,10 @@ namespace UyghurEditPP
             Rectangle rc = new Rectangle(e.Bounds.X, e.Bounds.Y + Tema.Scale(2), e.Bounds.Width, e.Bounds.Height - Tema.Scale(4));
             if (tallan) Tema.Toldur(g, rc, Color.FromArgb(Tema.Kechilik ? 48 : 34, Tema.Blue1), Tema.Scale(6));
             else if (ust) Tema.Toldur(g, rc, Tema.Qara3, Tema.Scale(6));
-            Rectangle mətnRc = new Rectangle(rc.X + Tema.Scale(14), rc.Y, rc.Width - Tema.Scale(28), rc.Height);
+            Rectangle xetRc = new Rectangle(rc.X + Tema.Scale(14), rc.Y, rc.Width - Tema.Scale(28), rc.Height);
             // Text is inset 14 pixels on each side of the rounded highlight. In right-to-left mode
             // it is right-aligned even though the ListBox itself is left-to-right.
-            TextRenderer.DrawText(g, (string)gTizim.Items[e.Index], Font, mətnRc, Tema.Text,
+            TextRenderer.DrawText(g, (string)gTizim.Items[e.Index], Font, xetRc, Tema.Text,
                 TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix | TextFormatFlags.EndEllipsis |
                 (gOng ? TextFormatFlags.RightToLeft | TextFormatFlags.Right : 0));
         }
