@@ -339,26 +339,26 @@ namespace UyghurEditPP
                     break;
             }
 
-            int pad = Tema.Scale(24), isim = gBelge == null ? 0 : Tema.Scale(32), alahide = gBelge == null ? 0 : Tema.Scale(14);
+            int pad = Tema.Scale(24), belgeEn = gBelge == null ? 0 : Tema.Scale(32), ariliq = gBelge == null ? 0 : Tema.Scale(14);
             int en = Tema.Scale(460);
-            int yaziKen = en - 2 * pad - isim - alahide;
+            int yaziKen = en - 2 * pad - belgeEn - ariliq;
             // The same flags are used here and in OnPaint, so the measured height matches the
             // drawn text; a height of 0 lets the text wrap at yaziKen and grow downward.
             Size olcem = TextRenderer.MeasureText(xet, Font, new Size(yaziKen, 0), XetBelgiliri());
             // The body is as tall as the larger of the icon and the text, plus padding above and
             // below. For example, with pad 24 and text 60 high, it is 108, and the button bar is
             // added on top of that.
-            int yüksekliq = Math.Max(isim, olcem.Height) + 2 * pad;
+            int egizlik = Math.Max(belgeEn, olcem.Height) + 2 * pad;
             Panel ast = new Panel { Dock = DockStyle.Bottom, Height = Tema.Scale(64), BackColor = Tema.Qara0 };
             List<PremiumKnopka> knlar = new List<PremiumKnopka>();
-            foreach (KeyValuePair<string, DialogResult> yl in turler)
+            foreach (KeyValuePair<string, DialogResult> tur in turler)
             {
                 PremiumKnopka k = new PremiumKnopka { Uslub = knlar.Count == 0 ? KnopkaUslubi.Kok : KnopkaUslubi.Chegra, Ong = gOng, Font = Font, Height = Tema.Scale(36) };
-                k.Text = yl.Key;
+                k.Text = tur.Key;
                 // Buttons are at least 86 scaled pixels wide, so short labels like "OK" still give
                 // a usable target.
                 k.Width = Math.Max(k.Width, Tema.Scale(86));
-                DialogResult netije = yl.Value;
+                DialogResult netije = tur.Value;
                 k.Click += (s, e) => { DialogResult = netije; Close(); };
                 knlar.Add(k);
                 ast.Controls.Add(k);
@@ -385,13 +385,13 @@ namespace UyghurEditPP
                 }
             };
             Controls.Add(ast);
-            ClientSize = new Size(en, yüksekliq + ast.Height);
+            ClientSize = new Size(en, egizlik + ast.Height);
             // In right-to-left layout the icon moves to the right edge and the text starts at pad.
-            gBelgeRc = new Rectangle(gOng ? en - pad - isim : pad, pad, isim, isim);
-            // When the text is shorter than the icon, it is centred on the icon: with isim 32 and
+            gBelgeRc = new Rectangle(gOng ? en - pad - belgeEn : pad, pad, belgeEn, belgeEn);
+            // When the text is shorter than the icon, it is centred on the icon: with belgeEn 32 and
             // a text height of 20, it starts 6 pixels below pad. Max(0, …) keeps taller text
             // starting at pad.
-            gXetRc = new Rectangle(gOng ? pad : pad + isim + alahide, pad + Math.Max(0, (isim - olcem.Height) / 2), yaziKen, olcem.Height);
+            gXetRc = new Rectangle(gOng ? pad : pad + belgeEn + ariliq, pad + Math.Max(0, (belgeEn - olcem.Height) / 2), yaziKen, olcem.Height);
             KeyPreview = true;
             KeyDown += (s, e) =>
             {
