@@ -368,7 +368,7 @@ namespace UyghurEditPP
                 // In right-to-left layout the buttons run rightward from the left edge. Otherwise
                 // they run leftward from the right edge. Either way, turler[0], which has the
                 // filled style, sits at the outer edge.
-                int u = (ast.Height - Tema.Scale(36)) / 2, x = gOng ? Tema.Scale(24) : ast.Width - Tema.Scale(24);
+                int u = (ast.Height - Tema.Scale(36)) / 2, x = gOng ? pad : ast.Width - pad;
                 foreach (PremiumKnopka k in knlar)
                 {
                     if (gOng)
