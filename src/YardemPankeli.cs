@@ -141,14 +141,14 @@ namespace UyghurEditPP
             if (gYapUstide) Tema.Toldur(g, orun, Tema.Qara3, Tema.Scale(6));
             Belge.Siz(g, "\uE711", Tema.Scale(10), gYapUstide ? Tema.Text : Tema.TextMuted, orun);
             // Title width leaves room for the close button so the title never draws under it.
-            int tema = ish - orun.Width;
+            int mawzuEn = ish - orun.Width;
 
             // 1 — mawzu + xata sani
             using (Font tf = new Font(sim, Tema.Scale(15), FontStyle.Bold, GraphicsUnit.Pixel))
             {
                 string tex = Translate("Imla");
                 Size ts = TextRenderer.MeasureText(g, tex, tf);
-                TextRenderer.DrawText(g, tex, tf, Eks(new Rectangle(yan, Tema.Scale(12), tema, Tema.Scale(28))), Tema.Text, Bash | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
+                TextRenderer.DrawText(g, tex, tf, Eks(new Rectangle(yan, Tema.Scale(12), mawzuEn, Tema.Scale(28))), Tema.Text, Bash | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine);
                 // The count badge is drawn only when checking is on and errors exist, placed just
                 // after the measured title width.
                 if (gStat.Aktip && gStat.Xata > 0)
@@ -239,18 +239,18 @@ namespace UyghurEditPP
             {
                 // The "×N" count is shown only for words seen more than once; its width plus an 8
                 // px gap is taken from the word's width.
-                int sent = 0;
+                int sanEn = 0;
                 if (x.Sani > 1)
                 {
                     string st = "×" + x.Sani;
-                    sent = TextRenderer.MeasureText(st, sf).Width;
+                    sanEn = TextRenderer.MeasureText(st, sf).Width;
                     // The count sits at the opposite end from the start of the text: the left edge
                     // in right-to-left mode, the right edge otherwise.
-                    Rectangle sr = new Rectangle(gOng ? satir.X + ichki : satir.Right - ichki - sent, satir.Y + Tema.Scale(8), sent, Tema.Scale(22));
+                    Rectangle sr = new Rectangle(gOng ? satir.X + ichki : satir.Right - ichki - sanEn, satir.Y + Tema.Scale(8), sanEn, Tema.Scale(22));
                     TextRenderer.DrawText(g, st, sf, sr, Tema.TextMuted, TextFormatFlags.HorizontalCenter | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter);
-                    sent += Tema.Scale(8);
+                    sanEn += Tema.Scale(8);
                 }
-                int wm = satir.Width - ichki * 2 - sent;
+                int wm = satir.Width - ichki * 2 - sanEn;
                 Rectangle rm = new Rectangle(gOng ? satir.Right - ichki - wm : satir.X + ichki, satir.Y + Tema.Scale(6), wm, Tema.Scale(24));
                 TextRenderer.DrawText(g, x.Soz, f1, rm, Tema.XataXet, bas | TextFormatFlags.VerticalCenter);
                 // The underline length is the measured word width capped at the available width,
