@@ -69,8 +69,8 @@ namespace UyghurEditPP
         /// </summary>
         public static string Teyyarla(NesxeUchuri u, string zip)
         {
-            string qaz = Path.Combine(Qisquch, "Teyyar-" + u.Nesxe);
-            if (Directory.Exists(qaz)) Directory.Delete(qaz, true);
+            string teyyarQisquch = Path.Combine(Qisquch, "Teyyar-" + u.Nesxe);
+            if (Directory.Exists(teyyarQisquch)) Directory.Delete(teyyarQisquch, true);
             if (u.Chongluqi > 0 && new FileInfo(zip).Length != u.Chongluqi)
                 throw new InvalidDataException("Chüshürülgen hojjetning chongluqi xata.");
             string hash;
@@ -79,22 +79,22 @@ namespace UyghurEditPP
                 hash = BitConverter.ToString(sha.ComputeHash(f)).Replace("-", "");
             if (!string.Equals(hash, u.Sha256.Trim(), StringComparison.OrdinalIgnoreCase))
                 throw new InvalidDataException("Chüshürülgen hojjetning SHA-256 qimmiti xata.");
-            try { ZipFile.ExtractToDirectory(zip, qaz); }
+            try { ZipFile.ExtractToDirectory(zip, teyyarQisquch); }
             catch (Exception)
             {
-                if (Directory.Exists(qaz)) Directory.Delete(qaz, true);
+                if (Directory.Exists(teyyarQisquch)) Directory.Delete(teyyarQisquch, true);
                 throw;
             }
-            return qaz;
+            return teyyarQisquch;
         }
 
         /// <summary>
         /// Runs this program elevated in --yengila mode and waits; a non-zero exit throws.
         /// </summary>
-        public static void QachilaHoquqBilen(string qaz, string programmaQisquchi)
+        public static void QachilaHoquqBilen(string teyyarQisquch, string programmaQisquchi)
         {
             ProcessStartInfo psi = new ProcessStartInfo(typeof(Yengilash).Assembly.Location,
-                "--yengila \"" + qaz + "\" \"" + programmaQisquchi + "\"") { UseShellExecute = true, Verb = "runas" };
+                "--yengila \"" + teyyarQisquch + "\" \"" + programmaQisquchi + "\"") { UseShellExecute = true, Verb = "runas" };
             using (Process p = Process.Start(psi))
             {
                 p.WaitForExit();
@@ -106,13 +106,13 @@ namespace UyghurEditPP
         /// Copies the prepared files over the program's folder. A file in use (the running program)
         /// is renamed aside to name.kona first, since Windows lets a running file be renamed.
         /// </summary>
-        public static void Qachila(string qaz, string programmaQisquchi)
+        public static void Qachila(string teyyarQisquch, string programmaQisquchi)
         {
             if (!Directory.Exists(programmaQisquchi)) throw new DirectoryNotFoundException(programmaQisquchi);
-            qaz = Path.GetFullPath(qaz).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            foreach (string hojjet in Directory.GetFiles(qaz, "*", SearchOption.AllDirectories))
+            teyyarQisquch = Path.GetFullPath(teyyarQisquch).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            foreach (string hojjet in Directory.GetFiles(teyyarQisquch, "*", SearchOption.AllDirectories))
             {
-                string nishan = Path.Combine(programmaQisquchi, hojjet.Substring(qaz.Length));
+                string nishan = Path.Combine(programmaQisquchi, hojjet.Substring(teyyarQisquch.Length));
                 Directory.CreateDirectory(Path.GetDirectoryName(nishan));
                 try { File.Copy(hojjet, nishan, true); }
                 catch (IOException) when (File.Exists(nishan))

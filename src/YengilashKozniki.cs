@@ -140,7 +140,7 @@ namespace UyghurEditPP
                 Halet(Translator("Qachiliniwatidu") + "...");
                 // Unpacking and the elevated launch run off the UI thread so the dialog keeps
                 // painting its status while the UAC prompt is shown.
-                await Task.Run(() => { string qaz = Yengilash.Teyyarla(gUchur, zip); Yengilash.QachilaHoquqBilen(qaz, Yengilash.ProgrammaQisquchi); });
+                await Task.Run(() => { string teyyarQisquch = Yengilash.Teyyarla(gUchur, zip); Yengilash.QachilaHoquqBilen(teyyarQisquch, Yengilash.ProgrammaQisquchi); });
                 Halet(Translator("Yéngilandi! Programma qayta qozghilidu") + "...");
                 await Task.Delay(900);
                 gIshlewatidu = false;

@@ -105,19 +105,19 @@ public class YengilashTests : IDisposable
         var u = Tekshur(gYengi, Xesh(gZip).ToUpperInvariant());
         string zip = Path.Combine(gQisquch, "x.zip");
         using (var k = Yengilash.YengiKlient()) k.DownloadFile(u.HojjetAdresi, zip);
-        string qaz = Yengilash.Teyyarla(u, zip);
-        Assert.Equal("söz", File.ReadAllText(Path.Combine(qaz, "Data", "lughet.txt")));
+        string teyyarQisquch = Yengilash.Teyyarla(u, zip);
+        Assert.Equal("söz", File.ReadAllText(Path.Combine(teyyarQisquch, "Data", "lughet.txt")));
 
         string programma = Path.Combine(gQisquch, "programma");
         Directory.CreateDirectory(programma);
         File.WriteAllText(Path.Combine(programma, "UyghurEditPP.exe"), "kona");
         File.WriteAllText(Path.Combine(programma, "sazlima.json"), "{}");
-        Yengilash.Qachila(qaz, programma);
+        Yengilash.Qachila(teyyarQisquch, programma);
         Assert.Equal("yengi programma", File.ReadAllText(Path.Combine(programma, "UyghurEditPP.exe")));
         Assert.Equal("söz", File.ReadAllText(Path.Combine(programma, "Data", "lughet.txt")));
         Assert.Equal("{}", File.ReadAllText(Path.Combine(programma, "sazlima.json")));
-        Assert.Throws<DirectoryNotFoundException>(() => Yengilash.Qachila(qaz, Path.Combine(gQisquch, "yoq")));
-        Directory.Delete(qaz, true);
+        Assert.Throws<DirectoryNotFoundException>(() => Yengilash.Qachila(teyyarQisquch, Path.Combine(gQisquch, "yoq")));
+        Directory.Delete(teyyarQisquch, true);
     }
 
     [Fact]
