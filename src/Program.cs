@@ -26,7 +26,7 @@ namespace UyghurEditPP
                 RightToLeft = RightToLeft.Yes,
                 TextAlign = ContentAlignment.MiddleCenter,
                 ForeColor = Color.FromArgb(30, 65, 95),
-                Font = new Font("Segoe UI", 15F)
+                Font = new Font(Tema.UiFont, 15F)
             };
             Controls.Add(message);
         }
@@ -78,7 +78,7 @@ namespace UyghurEditPP
             }
             catch (Exception e)
             {
-                System.Windows.Forms.MessageBox.Show(e.StackTrace, "Norvario Tehrir", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                MessageBox.Show(e.StackTrace, "Norvario Tehrir", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     
