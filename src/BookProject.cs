@@ -11,7 +11,7 @@ public double MarginLeftMm { get; set; } = 20; public double MarginRightMm { get
 public double MarginTopMm { get; set; } = 20; public double MarginBottomMm { get; set; } = 20;
 public string FontFamily { get; set; } = "UKIJ Tuz"; public double FontSize { get; set; } = 20;
 public double LineSpacing { get; set; } = 1.3; public int FrameColor { get; set; } = unchecked((int)0xFF8B6B31);
-public bool PageNumbers { get; set; } = true; public int NumberAlignment { get; set; } = 1;
+public bool PageNumbers { get; set; } = true; public int NumberAlignment { get; set; } = BookNumberAlignment.Center;
 public int NumberStart { get; set; } = 1;
 public double PageWidth => Mm(210); public double PageHeight => Mm(297);
 /// <summary>
@@ -47,7 +47,7 @@ public void Validate() {
   var values = new[] { MarginLeftMm, MarginRightMm, MarginTopMm, MarginBottomMm, FontSize, LineSpacing };
   foreach (var v in values) if (double.IsNaN(v) || double.IsInfinity(v)) throw new ArgumentException("Invalid book dimensions.");
   // Frame must be a valid index into Kart.Chegralar.
-  if (MarginLeftMm < 5 || MarginRightMm < 5 || MarginTopMm < 5 || MarginBottomMm < 5 || ContentWidth < Mm(50) || ContentHeight < Mm(50) || FontSize < 8 || FontSize > 96 || LineSpacing < 1 || LineSpacing > 3 || Frame < 0 || Frame >= Kart.Chegralar.Length || NumberAlignment < 0 || NumberAlignment > 2 || NumberStart < 1 || NumberStart > 999999 || NumberStyle < 0 || NumberStyle >= 6 || string.IsNullOrWhiteSpace(FontFamily) || FontFamily.Length > 200) throw new ArgumentException("Invalid book settings.");
+  if (MarginLeftMm < 5 || MarginRightMm < 5 || MarginTopMm < 5 || MarginBottomMm < 5 || ContentWidth < Mm(50) || ContentHeight < Mm(50) || FontSize < 8 || FontSize > 96 || LineSpacing < 1 || LineSpacing > 3 || Frame < 0 || Frame >= Kart.Chegralar.Length || NumberAlignment < BookNumberAlignment.Left || NumberAlignment > BookNumberAlignment.Right || NumberStart < 1 || NumberStart > 999999 || NumberStyle < 0 || NumberStyle >= BookPageRenderer.NumberStyles.Length || string.IsNullOrWhiteSpace(FontFamily) || FontFamily.Length > 200) throw new ArgumentException("Invalid book settings.");
 }
 public XElement ToXml() { Validate(); var x = new XElement("book", new XAttribute("version", 1));
   // Every settable public property is saved automatically, so adding one also changes the file
