@@ -88,9 +88,9 @@ void ChooseFont(){if(settings==null)return;using(var picker=new BookFontPicker(t
 void ChooseColor(){if(settings==null)return;using(var picker=new BookColorPicker(translate,appearance.FlowDirection==FlowDirection.RightToLeft,Color.FromArgb(settings.FrameColor))){if(picker.ShowDialog(this)==DialogResult.OK){settings.FrameColor=picker.Result.ToArgb();color.ForeColor=picker.Result;color.Invalidate();Apply("color");}}}
 /// <summary>
 /// The menu is created once and its items rebuilt on each show so captions follow the current
-/// translation; value copies the loop variable for each handler.
+/// translation.
 /// </summary>
-void ShowExports(){if(exportMenu==null)exportMenu=new ContextMenuStrip{Font=Font,Renderer=new PremiumRenderer()};var menu=exportMenu;menu.RightToLeft=appearance.FlowDirection==FlowDirection.RightToLeft?RightToLeft.Yes:RightToLeft.No;menu.Items.Clear();var types=new[]{"pdf","docx","txt"};foreach(var type in types){var value=type;menu.Items.Add(translate(type=="pdf"?"PDF chiqarish":type=="docx"?"Word chiqarish":"TXT chiqarish"),null,(s,e)=>{if(ExportRequested!=null)ExportRequested(value);});}menu.Show(export,new Point(0,export.Height));}
+void ShowExports(){if(exportMenu==null)exportMenu=new ContextMenuStrip{Font=Font,Renderer=new PremiumRenderer()};var menu=exportMenu;menu.RightToLeft=appearance.FlowDirection==FlowDirection.RightToLeft?RightToLeft.Yes:RightToLeft.No;menu.Items.Clear();foreach(var type in new[]{"pdf","docx","txt"}){menu.Items.Add(translate(type=="pdf"?"PDF chiqarish":type=="docx"?"Word chiqarish":"TXT chiqarish"),null,(s,e)=>{if(ExportRequested!=null)ExportRequested(type);});}menu.Show(export,new Point(0,export.Height));}
 
 public void RefreshTheme(){ApplyTheme(this);if(settings!=null)color.ForeColor=Color.FromArgb(settings.FrameColor);Invalidate(true);}
 static void ApplyTheme(Control control){control.BackColor=Tema.Qara1;control.ForeColor=Tema.Text;foreach(Control child in control.Controls)ApplyTheme(child);}
