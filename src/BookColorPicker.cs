@@ -20,7 +20,7 @@ namespace UyghurEditPP
             // Result starts as the passed colour, so closing without Apply leaves it unchanged.
             Result = selected = color; original = color;
             var root = BookPickerUi.Body(this, t("Ramka rengi"), rtl, 450);
-            var swatches = new FlowLayoutPanel { WrapContents = true, RightToLeft = RightToLeft.No, FlowDirection = rtl ? System.Windows.Forms.FlowDirection.RightToLeft : FlowDirection.LeftToRight };
+            var swatches = new FlowLayoutPanel { WrapContents = true, RightToLeft = RightToLeft.No, FlowDirection = rtl ? FlowDirection.RightToLeft : FlowDirection.LeftToRight };
             foreach (int value in new[] { 0x111827, 0x374151, 0x6B7280, 0x9CA3AF, 0xD1D5DB, 0xF3F4F6, 0xFFFFFF, 0, 0x7F1D1D, 0xB91C1C, 0xEF4444, 0xFB7185, 0x9A3412, 0xEA580C, 0xF59E0B, 0xFDE68A, 0x713F12, 0x8B6B31, 0xA78B45, 0xD4AF37, 0x14532D, 0x15803D, 0x22C55E, 0x86EFAC, 0x134E4A, 0x0F766E, 0x14B8A6, 0x99F6E4, 0x1E3A8A, 0x2563EB, 0x60A5FA, 0xBFDBFE, 0x312E81, 0x4F46E5, 0x818CF8, 0xC7D2FE, 0x581C87, 0x9333EA, 0xC084FC, 0xE9D5FF })
             {
                 // Preset values carry no alpha, so OR-ing 0xFF000000 makes every swatch opaque; 0
