@@ -45,8 +45,8 @@ namespace UyghurEditPP
         private Rectangle KartOrni(int i)
         {
             // Column and row of card i, e.g. i = 10 gives column 2, row 1.
-            int x = i % Qator, a = i / Qator;
-            Rectangle r = new Rectangle(ContentPadding + x * (KartW + KartAra), BashEgizliki + a * (KartH + KartAra), KartW, KartH);
+            int x = i % Qator, y = i / Qator;
+            Rectangle r = new Rectangle(ContentPadding + x * (KartW + KartAra), BashEgizliki + y * (KartH + KartAra), KartW, KartH);
             // Painting and hover hit-testing both go through this, so they always agree on where a
             // card is.
             return MirrorRect(r);
