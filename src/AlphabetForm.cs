@@ -83,7 +83,7 @@ namespace UyghurEditPP
             BashniSiz(g, 0);
 
             using (Font latin = new Font("Segoe UI Semibold", Tema.Scale(20), FontStyle.Regular, GraphicsUnit.Pixel))
-            using (Font ychet = new Font(Tema.UiFont, Tema.Scale(24), FontStyle.Regular, GraphicsUnit.Pixel))
+            using (Font uyghurche = new Font(Tema.UiFont, Tema.Scale(24), FontStyle.Regular, GraphicsUnit.Pixel))
             using (Font krill = new Font("Segoe UI", Tema.Scale(13), FontStyle.Regular, GraphicsUnit.Pixel))
             {
                 for (int i = 0; i < Herpler.Length; i++)
@@ -99,7 +99,7 @@ namespace UyghurEditPP
                     TextRenderer.DrawText(g, Herpler[i][0], latin, new Rectangle(kart.X, kart.Y + Tema.Scale(8), kart.Width, Tema.Scale(34)), Tema.Text, f);
                     // The Arabic-script form is drawn with the RightToLeft flag so it shapes and
                     // orders correctly.
-                    TextRenderer.DrawText(g, Herpler[i][1], ychet, new Rectangle(kart.X, kart.Y + Tema.Scale(40), kart.Width, Tema.Scale(36)), Tema.Blue1,
+                    TextRenderer.DrawText(g, Herpler[i][1], uyghurche, new Rectangle(kart.X, kart.Y + Tema.Scale(40), kart.Width, Tema.Scale(36)), Tema.Blue1,
                         f | TextFormatFlags.RightToLeft);
                     TextRenderer.DrawText(g, Herpler[i][2], krill, new Rectangle(kart.X, kart.Y + Tema.Scale(78), kart.Width, Tema.Scale(22)), Tema.TextMuted, f);
                 }
@@ -434,10 +434,10 @@ namespace UyghurEditPP
             {
                 TemaUslubi u = Tema.Uslublar[i];
                 RectangleF sheyle = Orun(i);
-                using (SolidBrush oq = new SolidBrush(Tema.Reng(u.Qara1)))
-                    g.FillEllipse(oq, sheyle);
-                using (LinearGradientBrush g1 = new LinearGradientBrush(sheyle, Tema.Reng(u.Blue1), Tema.Reng(u.Blue2), LinearGradientMode.ForwardDiagonal))
-                    g.FillPie(g1, sheyle.X, sheyle.Y, sheyle.Width, sheyle.Height, -45, 180);
+                using (SolidBrush fon = new SolidBrush(Tema.Reng(u.Qara1)))
+                    g.FillEllipse(fon, sheyle);
+                using (LinearGradientBrush kok = new LinearGradientBrush(sheyle, Tema.Reng(u.Blue1), Tema.Reng(u.Blue2), LinearGradientMode.ForwardDiagonal))
+                    g.FillPie(kok, sheyle.X, sheyle.Y, sheyle.Width, sheyle.Height, -45, 180);
                 using (Pen qelem = new Pen(Tema.Chegra))
                     g.DrawEllipse(qelem, sheyle);
 
