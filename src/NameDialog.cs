@@ -57,12 +57,12 @@ namespace UyghurEditPP
             // Buttons sit on one row 56 scaled pixels above the bottom edge. Left-to-right puts
             // saqla against the right margin with bikar 10 pixels to its left. When ong is set,
             // the row is mirrored. Example at scale 1: width 440, bosh 22, and a 100-wide saqla
-            // give solRet 318.
+            // give saqlaRet 318.
             int astidan = ClientSize.Height - Tema.Scale(56);
-            int solRet = ClientSize.Width - bosh - saqla.Width;
-            int bikarRet = solRet - Tema.Scale(10) - bikar.Width;
-            if (ong) { solRet = bosh; bikarRet = bosh + saqla.Width + Tema.Scale(10); }
-            saqla.Location = new Point(solRet, astidan);
+            int saqlaRet = ClientSize.Width - bosh - saqla.Width;
+            int bikarRet = saqlaRet - Tema.Scale(10) - bikar.Width;
+            if (ong) { saqlaRet = bosh; bikarRet = bosh + saqla.Width + Tema.Scale(10); }
+            saqla.Location = new Point(saqlaRet, astidan);
             bikar.Location = new Point(bikarRet, astidan);
 
             Controls.AddRange(new Control[] { etiket, gQuti, saqla, bikar });
