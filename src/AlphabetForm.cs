@@ -433,13 +433,13 @@ namespace UyghurEditPP
             for (int i = 0; i < San; i++)
             {
                 TemaUslubi u = Tema.Uslublar[i];
-                RectangleF sheyle = Orun(i);
+                RectangleF chember = Orun(i);
                 using (SolidBrush fon = new SolidBrush(Tema.Reng(u.Qara1)))
-                    g.FillEllipse(fon, sheyle);
-                using (LinearGradientBrush kok = new LinearGradientBrush(sheyle, Tema.Reng(u.Blue1), Tema.Reng(u.Blue2), LinearGradientMode.ForwardDiagonal))
-                    g.FillPie(kok, sheyle.X, sheyle.Y, sheyle.Width, sheyle.Height, -45, 180);
+                    g.FillEllipse(fon, chember);
+                using (LinearGradientBrush kok = new LinearGradientBrush(chember, Tema.Reng(u.Blue1), Tema.Reng(u.Blue2), LinearGradientMode.ForwardDiagonal))
+                    g.FillPie(kok, chember.X, chember.Y, chember.Width, chember.Height, -45, 180);
                 using (Pen qelem = new Pen(Tema.Chegra))
-                    g.DrawEllipse(qelem, sheyle);
+                    g.DrawEllipse(qelem, chember);
 
                 bool talla = u.Achquch == gTallanghan;
                 if (talla || i == gUstide)
@@ -447,7 +447,7 @@ namespace UyghurEditPP
                     float art = Tema.Scale(3.5f);
                     // The selected ring depends on Tema.Kechilik; the hover-only ring is muted.
                     using (Pen qelem = new Pen(talla ? (Tema.Kechilik ? Tema.Urghu : Tema.Blue2) : Tema.TextMuted, Tema.Scale(1.6f)))
-                        g.DrawEllipse(qelem, sheyle.X - art, sheyle.Y - art, sheyle.Width + art * 2, sheyle.Height + art * 2);
+                        g.DrawEllipse(qelem, chember.X - art, chember.Y - art, chember.Width + art * 2, chember.Height + art * 2);
                 }
             }
         }
@@ -456,7 +456,7 @@ namespace UyghurEditPP
         private void KartlarniSiz(Graphics g)
         {
             // One font for all labels, disposed once after the loop.
-            using (Font ochkoch = new Font(Font.FontFamily, Tema.Scale(12.5f), FontStyle.Regular, GraphicsUnit.Pixel))
+            using (Font isimXeti = new Font(Font.FontFamily, Tema.Scale(12.5f), FontStyle.Regular, GraphicsUnit.Pixel))
             for (int i = 0; i < San; i++)
             {
                 TemaUslubi u = Tema.Uslublar[i];
@@ -476,8 +476,8 @@ namespace UyghurEditPP
                     // The previous clip is restored before the text rows are drawn.
                     g.SetClip(yol, CombineMode.Intersect);
                     int chekit = Tema.Scale(14);
-                    using (SolidBrush urghu = new SolidBrush(Tema.Reng(u.Qara1)))
-                        g.FillRectangle(urghu, gOng ? kart.Right - chekit : kart.X, kart.Y, chekit, kart.Height);
+                    using (SolidBrush yanFir = new SolidBrush(Tema.Reng(u.Qara1)))
+                        g.FillRectangle(yanFir, gOng ? kart.Right - chekit : kart.X, kart.Y, chekit, kart.Height);
                     // mawzu sizighi we tékist qurliri
                     g.Clip = eslisi;
                     eslisi.Dispose();
@@ -488,10 +488,10 @@ namespace UyghurEditPP
                     int matnEni = kart.Width - chekit - Tema.Scale(16);
                     // The title bar spans 62% of the text width.
                     Tema.Toldur(g, new RectangleF(matnX, kart.Y + Tema.Scale(9), matnEni * 0.62f, Tema.Scale(7)), Tema.Reng(u.Blue1), Tema.Scale(3.5f));
-                    using (SolidBrush kekka = new SolidBrush(Tema.Reng(u.TextMuted)))
+                    using (SolidBrush qurFir = new SolidBrush(Tema.Reng(u.TextMuted)))
                     {
-                        g.FillRectangle(kekka, matnX, kart.Y + Tema.Scale(22), matnEni, Tema.Scale(2));
-                        g.FillRectangle(kekka, matnX, kart.Y + Tema.Scale(29), matnEni * 0.7f, Tema.Scale(2));
+                        g.FillRectangle(qurFir, matnX, kart.Y + Tema.Scale(22), matnEni, Tema.Scale(2));
+                        g.FillRectangle(qurFir, matnX, kart.Y + Tema.Scale(29), matnEni * 0.7f, Tema.Scale(2));
                     }
                     // kichik altun chekit
                     using (SolidBrush altun = new SolidBrush(Tema.Reng(u.Altun2)))
@@ -508,8 +508,8 @@ namespace UyghurEditPP
                 // radius grows by the same 2.5 so the ring stays concentric.
                 if (talla && Focused)
                 {
-                    RectangleF wrama = RectangleF.Inflate(ram, Tema.Scale(2.5f), Tema.Scale(2.5f));
-                    using (GraphicsPath yol = Tema.YumilaqTikTotbulung(wrama, burchek + Tema.Scale(2.5f)))
+                    RectangleF fokusRam = RectangleF.Inflate(ram, Tema.Scale(2.5f), Tema.Scale(2.5f));
+                    using (GraphicsPath yol = Tema.YumilaqTikTotbulung(fokusRam, burchek + Tema.Scale(2.5f)))
                     using (Pen qelem = new Pen(Tema.Urghu, 1.2f))
                         g.DrawPath(qelem, yol);
                 }
@@ -517,7 +517,7 @@ namespace UyghurEditPP
                 // The label box spreads half a gap to each side, the same width as the hit area,
                 // so longer names have room.
                 Rectangle yaziq = new Rectangle(kart.X - Ara / 2, kart.Bottom + Tema.Scale(5), kart.Width + Ara, Height - kart.Bottom - Tema.Scale(5));
-                TextRenderer.DrawText(g, Translator(u.Isim), ochkoch, yaziq, talla ? Tema.Text : Tema.TextMuted, TextFormatFlags.HorizontalCenter | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | QabiqYardem.Yonilish(gOng));
+                TextRenderer.DrawText(g, Translator(u.Isim), isimXeti, yaziq, talla ? Tema.Text : Tema.TextMuted, TextFormatFlags.HorizontalCenter | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | QabiqYardem.Yonilish(gOng));
             }
         }
     }

@@ -298,7 +298,7 @@ namespace UyghurEditPP
             swKopBet = new AlmashturghuchKnopka();
             // Switching between one page and many pages changes how the text is split into pages,
             // so the view goes back to the first page.
-            swKopBet.Ozgerdi += delegate { if (!gYuklewatidu) { Tengshek.Multiline = swKopBet.Tallandi; gBet = 0; Yengila(); } };
+            swKopBet.Ozgerdi += delegate { if (!gYuklewatidu) { Tengshek.KopBet = swKopBet.Tallandi; gBet = 0; Yengila(); } };
             qatlar.Add(Qur(T("Köp betlik kart"), swKopBet));
             qatlar.Add(KichikMawzu(T("Uzun tékist sighmisa, bir qanche kartigha bölünidu.")));
             Boshluq(qatlar, 10);
@@ -712,7 +712,7 @@ namespace UyghurEditPP
             gChegralar.Tallanghan = k.Chegra;
             gAyrighuchlar.Tallanghan = k.Ayrighuch;
             gBezekRengliri.Tallanghan = k.BezekRengi;
-            swKopBet.Tallandi = k.Multiline;
+            swKopBet.Tallandi = k.KopBet;
             gLogoOrni.Tallanghan = k.LogoOrni;
             gLogoChongluqi.Qimmet = k.LogoChongluqi;
             gLogoSuzukluki.Qimmet = k.LogoSuzukluki;
@@ -778,10 +778,10 @@ namespace UyghurEditPP
             gKorunush.BetSani = gBetler.Count;
             gKorunush.CurrentBet = gBet;
             gKorunush.Izahat = o.Nisbet + "  ·  " + o.Width + " × " + o.Height + "  ·  " + o.Supa;
-            // The warning text depends on Multiline. When it is off, the hint also suggests
+            // The warning text depends on KopBet. When it is off, the hint also suggests
             // turning on multi-page cards.
             gKorunush.Agahlandurush = !sighmidi ? ""
-                : Tengshek.Multiline
+                : Tengshek.KopBet
                     ? T("Tékist sighmidi: tékistni qisqartip yaki xet chongluqini kichiklitip béqing.")
                     : T("Tékist sighmidi: tékistni qisqartip, xet chongluqini kichiklitip yaki «Köp betlik kart»ni échip béqing.");
         }

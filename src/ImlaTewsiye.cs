@@ -532,11 +532,11 @@ namespace UyghurEditPP
 
             // If the popup is already open on the same start offset the existing anchor is reused
             // instead of making a new one.
-            bool alxetlenmes = gPopup.IsOpen && gLenger != null && !gLenger.IsDeleted && gLenger.Offset == bash;
+            bool lengerQalidu = gPopup.IsOpen && gLenger != null && !gLenger.IsDeleted && gLenger.Offset == bash;
 
             gHalet = halet;
             gSoz = soz;
-            if (!alxetlenmes)
+            if (!lengerQalidu)
             {
                 gLenger = gEditor.Document.CreateAnchor(bash);
                 // AfterInsertion keeps the anchor behind text inserted exactly at the word start,
@@ -637,7 +637,7 @@ namespace UyghurEditPP
                 TextAlignment = TextAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center
             };
-            Border paybashi = new Border
+            Border nomurBelge = new Border
             {
                 Width = 20, Height = 20,
                 CornerRadius = new CornerRadius(6),
@@ -660,8 +660,8 @@ namespace UyghurEditPP
             }
 
             DockPanel icheki = new DockPanel { LastChildFill = true };
-            DockPanel.SetDock(paybashi, Dock.Left);
-            icheki.Children.Add(paybashi);
+            DockPanel.SetDock(nomurBelge, Dock.Left);
+            icheki.Children.Add(nomurBelge);
             icheki.Children.Add(sozXeti);
 
             Border qatar = new Border
@@ -693,8 +693,8 @@ namespace UyghurEditPP
                 DockPanel icheki = (DockPanel)qatar.Child;
                 // This reads back the layout built in QatarYasa: child 0 is the number badge,
                 // child 1 the word text, so both must change together.
-                Border paybashi = (Border)icheki.Children[0];
-                TextBlock orun = (TextBlock)paybashi.Child;
+                Border nomurBelge = (Border)icheki.Children[0];
+                TextBlock orun = (TextBlock)nomurBelge.Child;
                 TextBlock sozXeti = (TextBlock)icheki.Children[1];
 
                 bool tallanghan = i == gTallanghan;
@@ -702,14 +702,14 @@ namespace UyghurEditPP
                 {
                     qatar.Background = Tema.WBrush(Tema.Qara3);
                     sozXeti.Foreground = Tema.WBrush(Tema.Text);
-                    paybashi.Background = Tema.WBrush(Tema.Blue1);
+                    nomurBelge.Background = Tema.WBrush(Tema.Blue1);
                     orun.Foreground = Tema.WBrush(Tema.UrghuXet);
                 }
                 else
                 {
                     qatar.Background = Brushes.Transparent;
                     sozXeti.Foreground = Tema.WBrush(Tema.Text);
-                    paybashi.Background = Tema.WBrush(Tema.Qara3);
+                    nomurBelge.Background = Tema.WBrush(Tema.Qara3);
                     orun.Foreground = Tema.WBrush(Tema.TextMuted);
                 }
 
@@ -820,17 +820,17 @@ namespace UyghurEditPP
 
             if (mod == ModifierKeys.Control)
             {
-                int almashbashi = -1;
+                int tallanghanIndeks = -1;
                 // Ctrl+1 to Ctrl+9 pick candidates 0 to 8, matching the numbers drawn on the first
                 // nine rows.
                 if (key >= Key.D1 && key <= Key.D9)
-                    almashbashi = key - Key.D1;
+                    tallanghanIndeks = key - Key.D1;
                 else if (key >= Key.NumPad1 && key <= Key.NumPad9)
-                    almashbashi = key - Key.NumPad1;
+                    tallanghanIndeks = key - Key.NumPad1;
 
-                if (almashbashi >= 0 && almashbashi < sani)
+                if (tallanghanIndeks >= 0 && tallanghanIndeks < sani)
                 {
-                    Qobul(almashbashi);
+                    Qobul(tallanghanIndeks);
                     return true;
                 }
             }

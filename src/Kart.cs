@@ -65,7 +65,7 @@ namespace UyghurEditPP
         public int Chegra = 3;             // Kart.Chegralar indéksi
         public int Ayrighuch = 3;          // Kart.Ayrighuchlar indéksi
         public int BezekRengi = 0;         // Kart.BezekRengliri indéksi
-        public bool Multiline    = false;
+        public bool KopBet       = false;
 
         // --- bet belgisi / logo ---
         public string Logo = "";
@@ -82,7 +82,7 @@ namespace UyghurEditPP
         public KartTengshiki Clone() => (KartTengshiki)MemberwiseClone();
 
         /// <summary>
-        /// Text fields other than Signature, namely Title, Tekist, Multiline, BetBelgisi and
+        /// Text fields other than Signature, namely Title, Tekist, KopBet, BetBelgisi and
         /// Olchem, are kept, so only the look is carried over.
         /// </summary>
         public void CopyStyleFrom(KartTengshiki u)
@@ -115,9 +115,7 @@ namespace UyghurEditPP
             put("Qarangghuluq", Qarangghuluq);
             put("XetRengiAvto", XetRengiAvto); put("XetRengi", XetRengi.ToArgb());
             put("Chegra", Chegra); put("Ayrighuch", Ayrighuch); put("BezekRengi", BezekRengi);
-            // Multiline is stored under the key "KopBet". Renaming the key would make files saved
-            // earlier load the default.
-            put("KopBet", Multiline);
+            put("KopBet", KopBet);
             put("Logo", Logo);  put("LogoOrni", LogoOrni); put("LogoChongluqi", LogoChongluqi); put("LogoSuzukluki", LogoSuzukluki);
             return s.ToString();
         }
@@ -156,7 +154,7 @@ namespace UyghurEditPP
                 b.XetRengi = Color.FromArgb(int.Parse(g("XetRengi", Color.White.ToArgb().ToString(c)), c));
                 b.Chegra = int.Parse(g("Chegra", "3"), c); b.Ayrighuch = int.Parse(g("Ayrighuch", "3"), c);
                 b.BezekRengi = int.Parse(g("BezekRengi", "0"), c);
-                b.Multiline = bool.Parse(g("KopBet", "False"));
+                b.KopBet = bool.Parse(g("KopBet", "False"));
                 b.Logo = g("Logo", ""); b.LogoOrni = int.Parse(g("LogoOrni", "4"), c);
                 b.LogoChongluqi = float.Parse(g("LogoChongluqi", "0.12"), c); b.LogoSuzukluki = float.Parse(g("LogoSuzukluki", "1"), c);
             }
@@ -279,8 +277,8 @@ namespace UyghurEditPP
                 char ch = s[i];
                 // The ranges checked are Hebrew through Arabic Extended, plus the two Arabic
                 // presentation-form blocks.
-                bool cheklik = (ch >= 0x0590 && ch <= 0x08FF) || (ch >= 0xFB1D && ch <= 0xFDFF) || (ch >= 0xFE70 && ch <= 0xFEFF);
-                if (cheklik) return true;
+                bool ongdinSolghaHerp = (ch >= 0x0590 && ch <= 0x08FF) || (ch >= 0xFB1D && ch <= 0xFDFF) || (ch >= 0xFE70 && ch <= 0xFEFF);
+                if (ongdinSolghaHerp) return true;
                 if (char.IsLetter(ch)) return false;
             }
             return false;

@@ -63,18 +63,18 @@ namespace UyghurEditPP
                     Tema.Toldur(g, qat, Color.FromArgb(Tema.Kechilik ? 40 : 18, 0, 0, 0), Tema.Scale(6) + i * 3);
                 }
                 g.DrawImageUnscaled(gResim, x, y);
-                int malya = y + gResim.Height + Tema.Scale(14);
-                TextRenderer.DrawText(g, Izahat, Font, new Rectangle(0, malya, Width, Tema.Scale(22)), Tema.TextMuted,
+                int izahatY = y + gResim.Height + Tema.Scale(14);
+                TextRenderer.DrawText(g, Izahat, Font, new Rectangle(0, izahatY, Width, Tema.Scale(22)), Tema.TextMuted,
                     TextFormatFlags.HorizontalCenter | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine);
                 if (BetSani > 1)
                 {
                     int k = Tema.Scale(30);
-                    int mk = malya + Tema.Scale(26);
+                    int oqY = izahatY + Tema.Scale(26);
                     int ottura = Width / 2;
                     // The arrow hit rectangles are only updated while painting with more than one
                     // page. The mouse handlers therefore check BetSani > 1 before using them.
-                    gAldinqi = new Rectangle(ottura - Tema.Scale(60) - k, mk, k, k);
-                    gKeyinki = new Rectangle(ottura + Tema.Scale(60), mk, k, k);
+                    gAldinqi = new Rectangle(ottura - Tema.Scale(60) - k, oqY, k, k);
+                    gKeyinki = new Rectangle(ottura + Tema.Scale(60), oqY, k, k);
                     // The U flag is set from gUstide, where -1 means the previous arrow and 1
                     // means the next arrow. An arrow at the first or last page is drawn dimmed and
                     // does not highlight.
@@ -87,13 +87,13 @@ namespace UyghurEditPP
                     }
                     using (Font qelin = new Font(Font, FontStyle.Bold))
                         TextRenderer.DrawText(g, (CurrentBet + 1) + " / " + BetSani, qelin,
-                            new Rectangle(ottura - Tema.Scale(56), mk, Tema.Scale(112), k), Tema.Text,
+                            new Rectangle(ottura - Tema.Scale(56), oqY, Tema.Scale(112), k), Tema.Text,
                             TextFormatFlags.HorizontalCenter | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter);
                     // Moves the warning line below the page row when that row is shown.
-                    malya += Tema.Scale(32);
+                    izahatY += Tema.Scale(32);
                 }
                 if (!string.IsNullOrEmpty(Agahlandurush))
-                    TextRenderer.DrawText(g, Agahlandurush, Font, new Rectangle(Tema.Scale(20), malya + Tema.Scale(24), Width - Tema.Scale(40), Tema.Scale(22)), Tema.XataXet,
+                    TextRenderer.DrawText(g, Agahlandurush, Font, new Rectangle(Tema.Scale(20), izahatY + Tema.Scale(24), Width - Tema.Scale(40), Tema.Scale(22)), Tema.XataXet,
                         TextFormatFlags.EndEllipsis | TextFormatFlags.HorizontalCenter | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine);
             }
         }

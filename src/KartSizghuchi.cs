@@ -162,14 +162,14 @@ namespace UyghurEditPP
             // exactly from corner to corner at any angle. For a 1080×1080 card at 45°, this is
             // about 764.
             float uzunluq = (Math.Abs(W * cos) + Math.Abs(H * sin)) / 2f;
-            using (var kolluksiz = new GradientStopCollection(rt, new[] {
+            using (var toxtashlar = new GradientStopCollection(rt, new[] {
                 new GradientStop { Position = 0, Color = R4(reng1) }, new GradientStop { Position = 1, Color = R4(reng2) }}))
             using (var g = new SharpDX.Direct2D1.LinearGradientBrush(rt,
                     new LinearGradientBrushProperties
                     {
                         StartPoint = V(W / 2f - cos * uzunluq, H / 2f - sin * uzunluq),
                         EndPoint = V(W / 2f + cos * uzunluq, H / 2f + sin * uzunluq)
-                    }, kolluksiz))
+                    }, toxtashlar))
                 rt.FillRectangle(tolliq, g);
             // Light backgrounds, with brightness above 0.6, get dark text and skip the vignette.
             // Dark ones get a radial darkening toward the edges.
@@ -756,7 +756,7 @@ namespace UyghurEditPP
             var tekist = Tazila(k.Tekist);
             var mawzu = Tazila(k.Title);
             var list = new List<KartTengshiki>();
-            if (!k.Multiline || tekist.Length == 0) { list.Add(k); return list; }
+            if (!k.KopBet || tekist.Length == 0) { list.Add(k); return list; }
             Teyyarla();
             var o = k.Olchimi;
             float u = Math.Min(o.Width, o.Height) / 1080f;
@@ -839,7 +839,7 @@ namespace UyghurEditPP
                 // The page font size is stored back in 1080-scale units. Each page turns off auto
                 // size and multi-page, so rendering it cannot split or resize it again.
                 x.Chongluq = s / u;
-                x.Multiline = false;
+                x.KopBet = false;
                 x.BetBelgisi = bet.Count > 1 ? (b + 1) + " / " + bet.Count : "";
                 list.Add(x);
             }

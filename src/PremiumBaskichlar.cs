@@ -508,36 +508,36 @@ namespace UyghurEditPP
             // OnResize can fire from the constructor before the last button exists.
             if (gHemmini == null) return;
             int padding = Tema.Scale(10), oraliq = Tema.Scale(6), kn = Tema.Scale(32), y = Tema.Scale(10);
-            int solTakasi = padding;
-            gKengeyt.Bounds = Eks(solTakasi, y, kn, kn);
-            solTakasi += kn + oraliq;
-            int solG = solTakasi;
+            int solX = padding;
+            gKengeyt.Bounds = Eks(solX, y, kn, kn);
+            solX += kn + oraliq;
+            int solG = solX;
 
             // The right-hand buttons are laid out from the far edge inward: close, then the three
             // option buttons, then next and previous, then room for the result text.
-            int segeraqG = Width - padding;
-            segeraqG -= kn; gYap.Bounds = Eks(segeraqG, y, kn, kn);
-            segeraqG -= Tema.Scale(12);
+            int ongG = Width - padding;
+            ongG -= kn; gYap.Bounds = Eks(ongG, y, kn, kn);
+            ongG -= Tema.Scale(12);
             foreach (var c in new[] { gQelip, gPutunSoz, gChongKichik })
             {
-                segeraqG -= c.Width; c.Bounds = Eks(segeraqG, y, c.Width, kn);
-                segeraqG -= Tema.Scale(4);
+                ongG -= c.Width; c.Bounds = Eks(ongG, y, c.Width, kn);
+                ongG -= Tema.Scale(4);
             }
-            segeraqG -= Tema.Scale(8);
+            ongG -= Tema.Scale(8);
             foreach (var k in new[] { gKeyingi, gAldinqi })
             {
-                segeraqG -= kn; k.Bounds = Eks(segeraqG, y, kn, kn);
-                segeraqG -= Tema.Scale(4);
+                ongG -= kn; k.Bounds = Eks(ongG, y, kn, kn);
+                ongG -= Tema.Scale(4);
             }
             int netijeKengligi = Tema.Scale(110);
-            segeraqG -= netijeKengligi + oraliq;
+            ongG -= netijeKengligi + oraliq;
 
             // Search box width is whatever space is left, kept between 120 and 520 px; on a very
             // narrow bar it may overlap the buttons.
-            int tutum = Math.Max(Tema.Scale(120), Math.Min(Tema.Scale(520), segeraqG - solG));
-            IzdeshQutisi.Bounds = Eks(solG, y - 1, tutum, kn + 2);
+            int qutiKengligi = Math.Max(Tema.Scale(120), Math.Min(Tema.Scale(520), ongG - solG));
+            IzdeshQutisi.Bounds = Eks(solG, y - 1, qutiKengligi, kn + 2);
             // The result text is placed right after the search box, not at a fixed right position.
-            gNetijeOrni = Eks(solG + tutum + oraliq, y, netijeKengligi, kn);
+            gNetijeOrni = Eks(solG + qutiKengligi + oraliq, y, netijeKengligi, kn);
 
             AlmashturushQutisi.Visible = gAlmashturushKorunsun;
             gAlmashtur.Visible = gAlmashturushKorunsun;
@@ -545,8 +545,8 @@ namespace UyghurEditPP
             if (gAlmashturushKorunsun)
             {
                 int ikkinchi = y + kn + Tema.Scale(10);
-                AlmashturushQutisi.Bounds = Eks(solG, ikkinchi - 1, tutum, kn + 2);
-                int taki = solG + tutum + oraliq;
+                AlmashturushQutisi.Bounds = Eks(solG, ikkinchi - 1, qutiKengligi, kn + 2);
+                int taki = solG + qutiKengligi + oraliq;
                 gAlmashtur.Bounds = Eks(taki, ikkinchi, gAlmashtur.Width, kn);
                 taki += gAlmashtur.Width + oraliq;
                 gHemmini.Bounds = Eks(taki, ikkinchi, gHemmini.Width, kn);

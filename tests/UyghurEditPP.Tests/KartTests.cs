@@ -11,7 +11,7 @@ public class KartTests
         {
             Title = "Mawzu", Tekist = "Tékist", Signature = "Imza=1", Font = "F1", MawzuFont = "F2", Qelin = true,
             Chongluq = 50.5f, TegTuri = TegTuri.Tor, Teg = 4, Reng1 = Color.FromArgb(1, 2, 3),
-            Chegra = 6, Multiline = true, Logo = "logo.png", LogoChongluqi = 0.2f
+            Chegra = 6, KopBet = true, Logo = "logo.png", LogoChongluqi = 0.2f
         };
         string s = k.Serialize();
         var q = KartTengshiki.Deserialize(s);
