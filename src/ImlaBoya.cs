@@ -15,12 +15,12 @@ namespace UyghurEditPP
         internal static readonly Regex gEreb = new Regex("[\u0621-\u063A\u0640-\u064A\u0674-\u06D3\u06D5]+");
         internal static readonly Regex gLatin = new Regex("[a-zéöü]+(?:['\u2019][a-zéöü]+)*", RegexOptions.IgnoreCase);
 
-        public readonly UyghurSpell SpellCheker;
+        public readonly UyghurSpell SpellChecker;
         private string gYeziq = "";
 
         public ImlaBoya(UyghurSpell tekshurguch, string yeziq)
         {
-            SpellCheker = tekshurguch;
+            SpellChecker = tekshurguch;
             Yeziq = yeziq;
         }
 
@@ -37,7 +37,7 @@ namespace UyghurEditPP
         /// <summary>Imla échiq bolsa we söz lughette bolmisa true (Latin söz ToUEY arqiliq izdilidu).</summary>
         public bool IsXata(string soz)
         {
-            return WordFinder != null && !SpellCheker.Barmu(soz);
+            return WordFinder != null && !SpellChecker.Barmu(soz);
         }
 
         /// <summary>Tekshürülidighan söz xatamu: bir herplik sözler tekshürülmeydu (ImlaTewsiye'dek).</summary>
@@ -77,9 +77,9 @@ namespace UyghurEditPP
 
         private string BirinchiTewsiye(string soz)
         {
-            string toghrisi = SpellCheker.Toghrisi(soz);
+            string toghrisi = SpellChecker.Toghrisi(soz);
             if (!string.IsNullOrEmpty(toghrisi)) return toghrisi;
-            return SpellCheker.Lookup(soz).FirstOrDefault() ?? "";
+            return SpellChecker.Lookup(soz).FirstOrDefault() ?? "";
         }
 
         /// <summary>

@@ -223,7 +223,7 @@ namespace UyghurEditPP
                 gEditor = ed;
             }
 
-            if (ed.SelectionLength > 0 || !TuzitishAktip || gBoya.WordFinder == null || gBoya.SpellCheker == null)
+            if (ed.SelectionLength > 0 || !TuzitishAktip || gBoya.WordFinder == null || gBoya.SpellChecker == null)
                 return;
 
             int qurBashi;
@@ -395,7 +395,7 @@ namespace UyghurEditPP
         /// <summary>يېزىلىۋاتقان سۆز ئۈچۈن تولۇقلاش ياكى تۈزىتىش تەۋسىيەسى</summary>
         private void YeziwatqanSozniTekshur()
         {
-            if (gEditor == null || gBoya.WordFinder == null || gBoya.SpellCheker == null)
+            if (gEditor == null || gBoya.WordFinder == null || gBoya.SpellChecker == null)
             {
                 Yosh();
                 return;
@@ -427,7 +427,7 @@ namespace UyghurEditPP
 
             // Completion is tried first; the spelling check only runs when no completions were
             // found.
-            List<string> namzatlar = TamamlashAktip ? gBoya.SpellCheker.Tamamla(soz, NamzatSani) : new List<string>();
+            List<string> namzatlar = TamamlashAktip ? gBoya.SpellChecker.Tamamla(soz, NamzatSani) : new List<string>();
             if (namzatlar.Count > 0)
             {
                 Korset(Halet.Tamamlash, bash, soz, namzatlar);
@@ -446,7 +446,7 @@ namespace UyghurEditPP
         /// <summary>بېرىلگەن ئورۇندىكى سۆزنىڭ ئىملاسىنى تەكشۈرىدۇ</summary>
         private void SozniTekshur(int orun, bool tamamlandi)
         {
-            if (gEditor == null || !TuzitishAktip || gBoya.WordFinder == null || gBoya.SpellCheker == null)
+            if (gEditor == null || !TuzitishAktip || gBoya.WordFinder == null || gBoya.SpellChecker == null)
             {
                 Yosh();
                 return;
@@ -480,7 +480,7 @@ namespace UyghurEditPP
 
         private List<string> TuzitishNamzatliri(string soz)
         {
-            UyghurSpell tekshurgich = gBoya.SpellCheker;
+            UyghurSpell tekshurgich = gBoya.SpellChecker;
             List<string> tizim = new List<string>();
 
             string toghrisi = tekshurgich.Toghrisi(soz);
@@ -878,7 +878,7 @@ namespace UyghurEditPP
             // Only accepted corrections are remembered as wrong-to-right pairs; accepted
             // completions are not stored.
             if (halet == Halet.Tuzitish)
-                gBoya.SpellCheker.SaveToXataToghra(eskiSoz, yengiSoz);
+                gBoya.SpellChecker.SaveToXataToghra(eskiSoz, yengiSoz);
 
             // Yosh runs after the edit, and the event is raised last, so handlers see a closed
             // popup and the new text already in place.
@@ -896,8 +896,8 @@ namespace UyghurEditPP
                 return;
 
             string soz = gSoz;
-            gBoya.SpellCheker.Add(soz, 1);
-            gBoya.SpellCheker.SaveToIshletkuchi(soz);
+            gBoya.SpellChecker.Add(soz, 1);
+            gBoya.SpellChecker.SaveToIshletkuchi(soz);
             Yosh();
 
             if (gEditor != null)

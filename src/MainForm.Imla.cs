@@ -96,7 +96,7 @@ namespace UyghurEditPP
         /// <summary>Shexsiy lughet: OK bilen özgertilgen bolsa sözler shexsiy lughet bolidu.</summary>
         partial void LughetniAch()
         {
-            UyghurSpell imla = gImlaBoya.SpellCheker;
+            UyghurSpell imla = gImlaBoya.SpellChecker;
             using (LughetForm f = new LughetForm(T, gLang.Ong, imla.Ishletkuchi))
             {
                 if (f.ShowDialog(this) != DialogResult.OK || !f.IsChanged) return;

@@ -25,12 +25,12 @@ public class ImlaTests
         Assert.False(boya.IsXata("كىتاب"));
         Assert.True(boya.IsXata("كىتاپ"));
         // A one-letter slip finds the word.
-        Assert.Equal("كىتاب", boya.SpellCheker.Lookup("كىتاپ").First());
+        Assert.Equal("كىتاب", boya.SpellChecker.Lookup("كىتاپ").First());
         // Latin words are looked up through the Arabic script and get Latin suggestions.
         boya.Yeziq = "uly";
         Assert.False(boya.IsXata("mektep"));
-        Assert.Equal("mektep", boya.SpellCheker.Lookup("mektap").First());
-        Assert.Contains("medeniyet", boya.SpellCheker.Tamamla("meden", 5));
+        Assert.Equal("mektep", boya.SpellChecker.Lookup("mektap").First());
+        Assert.Contains("medeniyet", boya.SpellChecker.Tamamla("meden", 5));
         // Off: nothing is wrong.
         boya.Yeziq = "";
         Assert.Null(boya.WordFinder);
